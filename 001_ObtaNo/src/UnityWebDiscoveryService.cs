@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
 
+using ObtaNo;
+using ObtaNo.IO;
 using ObtaNo.Devices;
 using ObtaNo.Discovery;
 using ObtaNo.Util.Logging;

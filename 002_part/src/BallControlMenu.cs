@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BallControlMenu : MonoBehaviour
+{
+	public Vector3 direction;
+}

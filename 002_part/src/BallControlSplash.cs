@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BallControlSplash : MonoBehaviour
+{
+	public Vector3 direction;
+}

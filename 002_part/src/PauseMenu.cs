@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class PauseMenu : Menu
+{
+	private bool _transitioning;
+
+	public bool transitioning
+	{
+		get { return _transitioning; }
+	}
+
+	public void TransitionOutMenu(string level)
+	{
+	}
+}
