@@ -38,6 +38,25 @@ public partial class BMConnection : MonoBehaviour
 		get { return devicesAllowed; }
 	}
 
+	/// <summary>
+	/// Connects a found device; the devices panel's connect button calls it.
+	/// </summary>
+	public void ConnectDevice(BMDevice device)
+	{
+	}
+
+	/// <summary>
+	/// Disconnects a device; the devices panel's disconnect and cancel buttons call it.
+	/// </summary>
+	public void DisconnectDevice(BMDevice device)
+	{
+	}
+
+	// Joins to the layout and the devices panel (BMConnection.Layout.cs).
+	partial void OnDeviceFound(BMDevice device);
+	partial void OnDeviceConnected(BMDevice device);
+	partial void OnDeviceGone(BMDevice device);
+
 	public void ShowSlotId(short slotId)
 	{
 	}
