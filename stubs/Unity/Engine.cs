@@ -96,53 +96,49 @@ namespace UnityEngine
 
 		public void SetActive(bool value)
 		{
-			if (activeSelf == value) return;
-			bool was = activeInHierarchy;
-			activeSelf = value;
-			bool now = activeInHierarchy;
-			if (was != now) ActivationChanged(now);
+			Change(() => activeSelf = value);
 		}
 
 		public void SetActiveRecursively(bool value)
 		{
-			bool was = activeInHierarchy;
-			SetFlagRecursively(this, value);
-			bool now = activeInHierarchy;
-			if (was != now) ActivationChanged(now);
-			else if (now) foreach (Transform c in transform.children.ToArray()) c.gameObject.SubtreeActivated();
+			Change(() => { foreach (GameObject go in Subtree()) go.activeSelf = value; });
 		}
 
-		private static void SetFlagRecursively(GameObject go, bool value)
+		private List<GameObject> Subtree()
 		{
-			go.activeSelf = value;
-			foreach (Transform c in go.transform.children) SetFlagRecursively(c.gameObject, value);
+			List<GameObject> list = new List<GameObject> { this };
+			foreach (Transform c in transform.children) list.AddRange(c.gameObject.Subtree());
+			return list;
 		}
 
-		private void SubtreeActivated() { }
+		/// <summary>Applies a change of active flags, then sends the activation messages to each object whose state changed.</summary>
+		private void Change(Action change)
+		{
+			List<GameObject> tree = Subtree();
+			List<bool> before = tree.Select(g => g.activeInHierarchy).ToList();
+			change();
+			for (int i = 0; i < tree.Count; i++)
+				if (tree[i].activeInHierarchy != before[i]) tree[i].ActivationChanged(!before[i]);
+		}
 
-		/// <summary>Sends the activation messages to this object and its active children.</summary>
 		private void ActivationChanged(bool now)
 		{
-			if (activeSelf || !now)
+			foreach (Component c in components.ToArray())
 			{
-				foreach (Component c in components.ToArray())
+				MonoBehaviour mb = c as MonoBehaviour;
+				if (mb == null) continue;
+				if (now)
 				{
-					MonoBehaviour mb = c as MonoBehaviour;
-					if (now)
-					{
-						if (mb != null && !mb.awoken) { mb.awoken = true; mb.Message("Awake"); }
-						if (mb != null && mb.enabled) mb.Message("OnEnable");
-					}
-					else
-					{
-						if (mb != null && mb.enabled && mb.awoken) mb.Message("OnDisable");
-						if (mb != null) mb.StopAllCoroutines();
-					}
+					if (!mb.awoken) { mb.awoken = true; mb.Message("Awake"); }
+					if (mb.enabled) mb.Message("OnEnable");
 				}
-				if (GetComponent<Renderer>() != null) SendMessage(now ? "OnBecameVisible" : "OnBecameInvisible");
+				else
+				{
+					if (mb.enabled && mb.awoken) mb.Message("OnDisable");
+					mb.StopAllCoroutines();
+				}
 			}
-			foreach (Transform c in transform.children.ToArray())
-				if (c.gameObject.activeSelf) c.gameObject.ActivationChanged(now);
+			if (GetComponent<Renderer>() != null) SendMessage(now ? "OnBecameVisible" : "OnBecameInvisible");
 		}
 
 		public T AddComponent<T>() where T : Component
