@@ -72,8 +72,8 @@ namespace ObtaNo.Devices
 
         public void WriteExternal(BMStream stream)
         {
-            stream.WriteDouble(M_position.x);
-            stream.WriteDouble(M_position.y);
+            stream.WriteFloat(M_position.x);
+            stream.WriteFloat(M_position.y);
 			stream.WriteShort(screenWidth);
 			stream.WriteShort(screenHeight);
             stream.WriteInt((int)M_phase);

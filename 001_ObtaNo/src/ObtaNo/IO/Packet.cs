@@ -69,7 +69,7 @@ namespace ObtaNo.IO
 			bool debug = false;
  			channel = input.ReadInt();
  			sequence = input.ReadInt();
- 			timestamp = input.ReadLong(); 
+ 			timestamp = input.ReadDouble(); 
  			rtt = input.ReadDouble();
 			packetType = (PacketType)input.ReadInt();
 			deviceType = (DeviceType)input.ReadInt();

@@ -13,21 +13,6 @@ namespace ObtaNo.Util
 		{
 			bits = new bool[size];
 		}
-
-		public int Size
-		{
-			get { return bits.Length; }
-		}
-
-		public bool Get(int index)
-		{
-			return bits[index];
-		}
-
-		public void Set(int index, bool value)
-		{
-			bits[index] = value;
-		}
 	}
 
 	/// <summary>
