@@ -14,11 +14,37 @@ public class ButtonManager : MonoBehaviour
     
     string                          _pendingLevel;
     float                           _volume                 = 0.35f;
+    GameObject                      _pressedButton;
     
     // bind our class instance to this object (since there will only ever be 1 of these)
     void Awake()
     {
         Instance = this;
+    }
+    
+    /// <summary>
+    /// Presses the GUITexture buttons: the one under the mouse gets MouseDown, and on release
+    /// MouseUp(true) if the mouse is still over it or MouseUp(false) if it has moved off.
+    /// </summary>
+    void Update()
+    {
+        if(Input.GetMouseButtonDown(0))
+        {
+            foreach(GUITexture t in FindObjectsOfType(typeof(GUITexture)))
+            {
+                if(t.HitTest(Input.mousePosition) && (t.GetComponent<GUIButton>() != null || t.GetComponent<GUIButton2>() != null))
+                {
+                    _pressedButton = t.gameObject;
+                    _pressedButton.SendMessage("MouseDown");
+                    break;
+                }
+            }
+        }
+        else if(Input.GetMouseButtonUp(0) && _pressedButton != null)
+        {
+            _pressedButton.SendMessage("MouseUp", _pressedButton.guiTexture.HitTest(Input.mousePosition));
+            _pressedButton = null;
+        }
     }
     
     public void HandleButtonClick(string level)

@@ -38,6 +38,12 @@ namespace UnityEngine
 			return !ReferenceEquals(obj, null) && !obj.destroyed;
 		}
 
+		/// <summary>The components of the type on active objects, in the order the objects were made.</summary>
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			return GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).Where(type.IsInstanceOfType).ToArray();
+		}
+
 		public override string ToString()
 		{
 			return name + " (" + GetType().Name + ")";
