@@ -44,6 +44,11 @@ namespace UnityEngine
 			return GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).Where(type.IsInstanceOfType).ToArray();
 		}
 
+		public static Object FindObjectOfType(Type type)
+		{
+			return FindObjectsOfType(type).FirstOrDefault();
+		}
+
 		public override string ToString()
 		{
 			return name + " (" + GetType().Name + ")";
@@ -320,10 +325,21 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>A child's offset is scaled with its parent, as in the engine; rotation is left out.</summary>
 		public Vector3 position
 		{
-			get { return parentTransform == null ? local : parentTransform.position + local; }
-			set { local = parentTransform == null ? value : value - parentTransform.position; }
+			get
+			{
+				if (parentTransform == null) return local;
+				Vector3 s = parentTransform.lossyScale;
+				return parentTransform.position + new Vector3(local.x * s.x, local.y * s.y, local.z * s.z);
+			}
+			set
+			{
+				if (parentTransform == null) { local = value; return; }
+				Vector3 s = parentTransform.lossyScale, d = value - parentTransform.position;
+				local = new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
+			}
 		}
 
 		public Vector3 localPosition { get { return local; } set { local = value; } }
