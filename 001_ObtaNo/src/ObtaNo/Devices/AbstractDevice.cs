@@ -62,6 +62,7 @@ namespace ObtaNo.Devices
 		{
 			this.address = address;
 			CreateMessageChannel(address);
+			channelsCreated = true;
 		}
 
 		public NetChannel GetChannel(int id)
@@ -153,6 +154,7 @@ namespace ObtaNo.Devices
 		
 		public void SocketConnected(BMSocket socket, bool connected)
 		{
+			OnSocketConnected(socket, connected);
 		}
 		
 		public DateTime GetConnectionTime()

@@ -27,9 +27,9 @@ namespace ObtaNo.Discovery
 
         public AbstractDiscoveryService()
         {
-            StartAliveTimer();
-
             deviceStore = DeviceStore.GetInstance();
+
+            StartAliveTimer();
         }
 
         public virtual void StartDiscovery()

@@ -25,7 +25,7 @@ namespace ObtaNo.Discovery
 
         protected BMAddress broadcastAddress;
 
-        public UDPDiscoveryService(int unreliableSocket, int reliableSocket) : this(unreliableSocket, reliableSocket, false) { Init(); }
+        public UDPDiscoveryService(int unreliableSocket, int reliableSocket) : this(unreliableSocket, reliableSocket, false) { }
 
         protected void Init() {
             BMMessengerService.getInstance().InternalMessage += new BMInternalMessageEvent(HandleInternalMessage);
@@ -38,7 +38,7 @@ namespace ObtaNo.Discovery
             this.unreliableSocket = unreliableSocket;
             this.reliableSocket = reliableSocket;
 
-            broadcastAddress = new BMAddress(IPAddress.Broadcast, reliableSocket, unreliableSocket);
+            broadcastAddress = new BMAddress(IPAddress.Broadcast, unreliableSocket, reliableSocket);
 
 
             if (sendPings)
@@ -84,6 +84,9 @@ namespace ObtaNo.Discovery
             {
                 case PacketType.PING:
                     PingReceived(packet);
+                    break;
+                default:
+                    if (existingDevice != null) existingDevice.GetConnection().ProcessPacket(packet);
                     break;
             }
         }
@@ -160,17 +163,13 @@ namespace ObtaNo.Discovery
         public event DiscoveryCompleteEvent DiscoveryComplete;
 
         public event BMInternalMessageEvent BMInternalMessage;
-        public event DeviceAddedEvent DeviceAdded;
 
         public void HandleInternalMessage(BMInternalMessenger sender, string messageId, params object[] parameters)
         {
             switch (messageId)
             {
                 case "DeviceAdded":
-                    if (this.DeviceAdded != null)
-                    {
-                        this.DeviceAdded(parameters[0] as BMDevice);
-                    }
+                    HandleDeviceAdded(parameters[0] as BMDevice);
                     break;
             }
         }

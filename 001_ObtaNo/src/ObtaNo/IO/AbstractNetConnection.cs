@@ -30,7 +30,8 @@ namespace ObtaNo.IO
 
 		public AbstractNetConnection()
 		{
-			
+			localDevice = DeviceManager.GetInstance().LocalDevice;
+			StartAliveTimer();
 		}
 		
 		private void StartAliveTimer() {

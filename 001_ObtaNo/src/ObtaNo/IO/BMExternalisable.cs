@@ -26,7 +26,7 @@ namespace ObtaNo.IO
 
 	public enum PacketChannel
 	{
-		REGISTRY = 10
+		REGISTRY = 3
 	}
 
 	public enum BMSocketMessage

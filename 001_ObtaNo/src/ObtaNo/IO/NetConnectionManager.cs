@@ -84,6 +84,11 @@ namespace ObtaNo.IO
 			remove{ lock(this){ DeviceStateChangeEvent -= value; } }
 		}
 
+		public void HandleDeviceStateChange(INetConnection connection, BMDevice device, ConnectionState from, ConnectionState to)
+		{
+			if (DeviceStateChangeEvent != null) DeviceStateChangeEvent(connection, device, from, to);
+		}
+
 
 	}
 }
