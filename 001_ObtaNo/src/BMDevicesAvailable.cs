@@ -87,7 +87,7 @@ public class BMDevicesAvailable : MonoBehaviour {
 
 	private void drawFatalError(float gw, float gh){
 		GUI.BeginGroup(new Rect(sw*0.5f-gw*0.5f, sh*0.5f-gh*0.5f, gw,gh));
-		GUI.Box(new Rect(0,0,gw,gh),"");
+		GUI.Box(new Rect(0,0,gw,gh),fatalErrorMsg);
 		GUI.EndGroup();
 	}
 	
