@@ -184,6 +184,23 @@ public class Phone : ISocketListener
 		}
 	}
 
+	/// <summary>
+	/// Puts the phone on a registry: "web" adds it to the registry's list, "socket" asks the
+	/// registry to pass its connect request to the host. "remove" takes it off the list.
+	/// </summary>
+	public void Register(string registry, string kind)
+	{
+		string action = kind == "socket" ? "connect" : kind == "remove" ? "remove" : "add";
+		string url = "http://" + registry + "/bmregistry/BMRegistry?action=" + action + "&app=" + Uri.EscapeDataString(uid)
+			+ "&type=" + (int)type + "&id=" + Uri.EscapeDataString(id) + "&name=" + Uri.EscapeDataString(name)
+			+ "&localAddress=127.0.0.1&unreliablePort=" + udp.Port + "&reliablePort=" + ((IPEndPoint)listener.LocalEndpoint).Port;
+		using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())
+		{
+			System.Net.Http.HttpResponseMessage reply = client.GetAsync(url).Result;
+			Print("registry " + action + ": " + (int)reply.StatusCode);
+		}
+	}
+
 	private void Tick(object state)
 	{
 		if (silent) return;
@@ -262,6 +279,7 @@ public static class Program
 	/// <summary>
 	/// dotnet run --project stubs/Phone -- [--host 127.0.0.1] [--port N] [--name NAME] [--id ID]
 	/// [--type iPhone|Android|Palm|Native|Unity] [--uid UID] [--version X.Y.Z] [--width W] [--height H]
+	/// [--registry 127.0.0.1:8080 [--registry-kind web|socket]]
 	/// </summary>
 	public static int Main(string[] args)
 	{
@@ -280,6 +298,8 @@ public static class Program
 			short.Parse(Option(options, "width", "480")),
 			short.Parse(Option(options, "height", "320")));
 		phone.Start();
+		string registry = Option(options, "registry", null);
+		if (registry != null) phone.Register(registry, Option(options, "registry-kind", "web"));
 		Console.WriteLine(id + ": pinging " + Option(options, "host", "127.0.0.1") + ":" + Option(options, "port", SettingsManager.UNRELIABLE_PORT.ToString()));
 
 		string line;
@@ -307,6 +327,7 @@ public static class Program
 					break;
 			}
 		}
+		if (registry != null && Option(options, "registry-kind", "web") == "web") phone.Register(registry, "remove");
 		phone.Quit();
 		return 0;
 	}

@@ -129,7 +129,8 @@ namespace Registry
 
 		private string Action(NameValueCollection q, ref int status)
 		{
-			string app = Need(q, "app");
+			// An app without an id (SettingsManager.UID left empty) is listed under the empty id.
+			string app = q["app"] ?? Need(q, "app");
 			lock(sync)
 			{
 				List<ResponseDeviceNode> list;
