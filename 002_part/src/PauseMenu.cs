@@ -2,10 +2,10 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Pause screen on the pause object's UIToolKit child: a header, resume, main menu and exit. It is
-/// shown each time GameManager activates the pause object, with the reveal, freeze and navigation
-/// of GameOverMenu. Resume hides it and deactivates the pause object; main menu fades out to the
-/// Loader.
+/// Pause screen on the pause object's UIToolKit child: a header, resume, main menu and, where the
+/// build has one, exit. It is shown each time GameManager activates the pause object, with the
+/// reveal, freeze and navigation of GameOverMenu. Resume hides it and deactivates the pause object;
+/// main menu fades out to the Loader.
 /// </summary>
 public class PauseMenu : Menu
 {
@@ -61,6 +61,11 @@ public class PauseMenu : Menu
 		get { return _transitioning; }
 	}
 
+	protected virtual bool HasExit
+	{
+		get { return true; }
+	}
+
 	/////////////////////////////////////////////////////////////////
 
 	private IEnumerator CheckForInput()
@@ -99,27 +104,33 @@ public class PauseMenu : Menu
 
 	private void CreateMenu()
 	{
+		// Without an exit button the rows sit one lower.
+		int top = HasExit ? 170 : 130;
+
 		_header = UI.firstToolkit.addSprite("gui_pausedHeader.png", 0,0);
-		_header.pixelsFromBottomLeft(170, 50);
+		_header.pixelsFromBottomLeft(top, 50);
 		_header.hidden = true;
 
 		_resume = UIButton.create("gui_resume.png", "gui_resume_down.png", 0,0);
-		_resume.pixelsFromBottomLeft(130, 50);
+		_resume.pixelsFromBottomLeft(top - 40, 50);
 		_resume.touchDownSound = this.buttonSound;
 		_resume.id = RESUME;
 		_resume.hidden = true;
 
 		_mainMenu = UIButton.create("gui_mainMenu.png", "gui_mainMenu_down.png", 0,0);
-		_mainMenu.pixelsFromBottomLeft(90, 50);
+		_mainMenu.pixelsFromBottomLeft(top - 80, 50);
 		_mainMenu.touchDownSound = this.buttonSound;
 		_mainMenu.id = MAIN_MENU;
 		_mainMenu.hidden = true;
 
-		_exit = UIButton.create("gui_exit.png", "gui_exit_down.png", 0,0);
-		_exit.pixelsFromBottomLeft(50, 50);
-		_exit.touchDownSound = this.buttonSound;
-		_exit.id = EXIT;
-		_exit.hidden = true;
+		if(HasExit)
+		{
+			_exit = UIButton.create("gui_exit.png", "gui_exit_down.png", 0,0);
+			_exit.pixelsFromBottomLeft(50, 50);
+			_exit.touchDownSound = this.buttonSound;
+			_exit.id = EXIT;
+			_exit.hidden = true;
+		}
 
 		_indicator = UI.firstToolkit.addSprite("gui_indicator.png", 0,0);
 		_indicator.hidden = true;
@@ -133,22 +144,19 @@ public class PauseMenu : Menu
 		{
 			_resume.onTouchUpInside += HandleButtonClick;
 			_mainMenu.onTouchUpInside += HandleButtonClick;
-			_exit.onTouchUpInside += HandleButtonClick;
+			if(_exit != null) _exit.onTouchUpInside += HandleButtonClick;
 		}
 		else
 		{
 			_resume.onTouchUpInside -= HandleButtonClick;
 			_mainMenu.onTouchUpInside -= HandleButtonClick;
-			_exit.onTouchUpInside -= HandleButtonClick;
+			if(_exit != null) _exit.onTouchUpInside -= HandleButtonClick;
 		}
 	}
 
 	private void SetCurrentButtons()
 	{
-		_btns = new UISprite[]
-		{
-			_header, _resume, _mainMenu, _exit
-		};
+		_btns = HasExit ? new UISprite[] { _header, _resume, _mainMenu, _exit } : new UISprite[] { _header, _resume, _mainMenu };
 	}
 
 	/////////////////////////////////////////////////////////////////
