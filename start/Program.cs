@@ -12,7 +12,7 @@ using UnityEngine;
 /// </summary>
 public static class Program
 {
-	private const string USAGE = "usage: dotnet run --project start -- [--web | --website] [--phones] [--debug] [--screenshots] [--fps N] [--fast]";
+	private const string USAGE = "usage: dotnet run --project start -- [--web | --website] [--phones [--discovery udp|socket|web] [--registry 127.0.0.1]] [--debug] [--screenshots] [--fps N] [--fast]";
 
 	private static int _fps = 50;
 	private static bool _fast;
@@ -32,6 +32,16 @@ public static class Program
 				case "--screenshots": options.screenshots = true; break;
 				case "--debug": Constants.DEBUG = true; break;
 				case "--fast": _fast = true; break;
+				case "--discovery":
+					DiscoveryKind kind;
+					if(i + 1 < args.Length && Enum.TryParse(args[i + 1], true, out kind) && Enum.IsDefined(typeof(DiscoveryKind), kind)) { SettingsManager.DISCOVERY = kind; i++; break; }
+					Console.Error.WriteLine(USAGE);
+					return 2;
+				case "--registry":
+					// The registry's address: this machine only.
+					if(i + 1 < args.Length && args[i + 1] == "127.0.0.1") { SettingsManager.RegistryURL = args[i + 1]; i++; break; }
+					Console.Error.WriteLine(USAGE);
+					return 2;
 				case "--fps":
 					if(i + 1 < args.Length && int.TryParse(args[i + 1], out _fps) && _fps > 0) { i++; break; }
 					Console.Error.WriteLine(USAGE);

@@ -15,7 +15,7 @@ public static class Scenes
 		public bool web;
 		/// <summary>The website build: the web build with MainMenuWebsite as the main menu.</summary>
 		public bool website;
-		/// <summary>Phone controllers (issue 8).</summary>
+		/// <summary>Phone controllers: the SDK's objects and the two phone handlers.</summary>
 		public bool phones;
 		/// <summary>A Screenshoter in every level.</summary>
 		public bool screenshots;
@@ -28,6 +28,9 @@ public static class Scenes
 	private const float PADDLE_Z = 8f;
 	private const float BACK_Z = 9f;
 	private const float WALL = 0.1f;
+
+	/// <summary>The id the game's verification asks the registry about.</summary>
+	private const string APP_ID = "paddle";
 
 	private static Options _options;
 
@@ -297,7 +300,7 @@ public static class Scenes
 
 		if(_options.phones)
 		{
-			// Issue 8: each match hands the phone handlers their players' paddles.
+			// Each match hands the phone handlers their players' paddles.
 			if(ObtaNoMessageHandler.BMHandler1 != null) ObtaNoMessageHandler.BMHandler1.player = player1;
 			if(ObtaNoMessageHandler.BMHandler2 != null) ObtaNoMessageHandler.BMHandler2.player = paddle2.GetComponent<PaddleControl>();
 		}
@@ -306,14 +309,39 @@ public static class Scenes
 	// PARTS -----------------------------
 
 	/// <summary>
-	/// Issue 8: the SDK's object and the two phone handlers, made once in the first level and kept
-	/// across levels. BMControlScheme, BMDevicesAvailable and ObtaNoAuthenticationModule, with the
-	/// discovery and registry settings, go on the "ObtaNo" object.
+	/// Phone controllers: the SDK's object (connection, control scheme, devices panel and the app's
+	/// verification) and the two phone handlers, made once in the first level and kept across
+	/// levels by the handlers.
 	/// </summary>
 	private static void Phones()
 	{
 		GameObject obtaNo = new GameObject("ObtaNo");
+		// Inactive until the panel's textures are set, as the editor's object has them before Awake.
+		obtaNo.SetActive(false);
+		obtaNo.AddComponent<BMControlScheme>();
+		BMDevicesAvailable panel = obtaNo.AddComponent<BMDevicesAvailable>();
+		panel.FullScreenBG = Tex("bm_fullScreenBG.png");
+		panel.bgTexture = Tex("bm_bg.png");
+		panel.sfcHeader = Tex("bm_header.png");
+		panel.noDevices = Tex("bm_noDevices.png");
+		panel.downloadButton = Tex("bm_download.png");
+		panel.firewallNotice = Tex("bm_firewallNotice.png");
+		panel.scrollBG = Tex("bm_scrollBG.png");
+		panel.devicesFound = Tex("bm_devicesFound.png");
+		panel.closeButton = Tex("bm_close.png");
+		panel.deviceIDBG = Tex("bm_deviceID.png");
+		panel.deviceIDDropDownBG = Tex("bm_deviceIDDropDown.png");
+		panel.connectedIcon = Tex("bm_connected.png");
+		panel.connectingIcon = Tex("bm_connecting.png");
+		panel.disconnectedIcon = Tex("bm_disconnected.png");
+		panel.connectButton = Tex("bm_connect.png");
+		panel.cancelButton = Tex("bm_cancel.png");
+		panel.disconnectButton = Tex("bm_disconnect.png");
+		panel.errorBackground = Tex("bm_error.png");
+		panel.infoBackground = Tex("bm_info.png");
+		obtaNo.AddComponent<ObtaNoAuthenticationModule>().appID = APP_ID;
 		obtaNo.AddComponent<BMConnection>();
+		obtaNo.SetActive(true);
 
 		for(int i = 1; i <= 2; i++)
 		{

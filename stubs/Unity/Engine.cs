@@ -38,6 +38,28 @@ namespace UnityEngine
 			return !ReferenceEquals(obj, null) && !obj.destroyed;
 		}
 
+		/// <summary>A destroyed object compares equal to null, as in the engine.</summary>
+		public static bool operator ==(Object a, Object b)
+		{
+			if (!a || !b) return !a && !b;
+			return ReferenceEquals(a, b);
+		}
+
+		public static bool operator !=(Object a, Object b)
+		{
+			return !(a == b);
+		}
+
+		public override bool Equals(object other)
+		{
+			return ReferenceEquals(this, other);
+		}
+
+		public override int GetHashCode()
+		{
+			return base.GetHashCode();
+		}
+
 		/// <summary>The components of the type on active objects, in the order the objects were made.</summary>
 		public static Object[] FindObjectsOfType(Type type)
 		{
@@ -248,11 +270,15 @@ namespace UnityEngine
 			if (destroyed) return;
 			foreach (Transform c in transform.children.ToArray()) c.gameObject.DestroyNow();
 			if (activeInHierarchy)
+			{
 				foreach (Component c in components.ToArray())
 				{
 					MonoBehaviour mb = c as MonoBehaviour;
 					if (mb != null && mb.enabled && mb.awoken) mb.Message("OnDisable");
 				}
+				// A visible renderer that goes with its object is no longer seen.
+				if (GetComponent<Renderer>() != null) SendMessage("OnBecameInvisible");
+			}
 			foreach (Component c in components.ToArray())
 			{
 				if (c is MonoBehaviour) ((MonoBehaviour)c).StopAllCoroutines();
