@@ -86,7 +86,7 @@ public class PhonePlayTests : IDisposable
 		GameRun.Load("Splash", new Scenes.Options { phones = true });
 		TouchDevice a = Connect("A");
 		TouchDevice b = Connect("B");
-		StepUntil(() => a.MessageHandler.Client == Player(1) && b.MessageHandler.Client == Player(2));
+		StepUntil(() => ReferenceEquals(a.MessageHandler.Client, Player(1)) && ReferenceEquals(b.MessageHandler.Client, Player(2)));
 	}
 
 	private static ObtaNoMessageHandler Player(int n)

@@ -22,6 +22,7 @@ namespace UnityEngine
 			pass = new List<string>();
 			offsets.Clear();
 			offsets.Push(Vector2.zero);
+			color = Color.white;
 			GUILayout.next = new Vector2(10, 10);
 		}
 
