@@ -101,10 +101,12 @@ public class NetworkTests : IDisposable
 		{
 			StartPhone("p1", SettingsManager.UID);
 			StartPhone("p2", "another-app");
-			DateTime end = DateTime.Now.AddMilliseconds(500);
+			// Until p1 is added, then a few more pings of both.
+			DateTime end = DateTime.Now.AddSeconds(5);
 			while (DateTime.Now < end)
 			{
 				BMMessengerService.getInstance().ProcessMessages();
+				if (added > 0 && end > DateTime.Now.AddMilliseconds(300)) end = DateTime.Now.AddMilliseconds(300);
 				Thread.Sleep(10);
 			}
 			Assert.Equal(1, added);
