@@ -31,7 +31,6 @@ namespace ObtaNo.IO
 		public AbstractNetConnection()
 		{
 			localDevice = DeviceManager.GetInstance().LocalDevice;
-			StartAliveTimer();
 		}
 		
 		private void StartAliveTimer() {
