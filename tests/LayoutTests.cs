@@ -10,6 +10,7 @@ using ObtaNo.Devices;
 using ObtaNo.Utility;
 using UnityEngine;
 using Xunit;
+using static Steps;
 
 /// <summary>
 /// Issue 5: the controller layout sent to the phone, and the devices panel. The host is the SDK's
@@ -50,17 +51,6 @@ public class LayoutTests : IDisposable
 		SettingsManager.UNRELIABLE_PORT = 9050;
 		SettingsManager.PING_TIMER_FREQ = 1000;
 		SettingsManager.SetRequiredVersion(new Version(1, 0, 0));
-	}
-
-	private static void StepUntil(Func<bool> done)
-	{
-		DateTime end = DateTime.Now.AddSeconds(5);
-		while (!done() && DateTime.Now < end)
-		{
-			Engine.Step(0.02f);
-			Thread.Sleep(5);
-		}
-		Assert.True(done());
 	}
 
 	/// <summary>A phone of that screen size, once the host has found it.</summary>

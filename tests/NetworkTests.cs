@@ -10,6 +10,7 @@ using ObtaNo.Discovery;
 using ObtaNo.IO;
 using ObtaNo.Util;
 using Xunit;
+using static Steps;
 
 /// <summary>
 /// The host (BMConnection in a scene stepped by Engine.Step) with in-process phone stand-ins on
@@ -54,22 +55,6 @@ public class NetworkTests : IDisposable
 		phones.Add(phone);
 		phone.Start();
 		return phone;
-	}
-
-	private static void StepUntil(Func<bool> done)
-	{
-		DateTime end = DateTime.Now.AddSeconds(5);
-		while (!done() && DateTime.Now < end)
-		{
-			Engine.Step(0.02f);
-			Thread.Sleep(10);
-		}
-		Assert.True(done());
-	}
-
-	private static bool Printed(Phone phone, string line)
-	{
-		lock (phone.Lines) return phone.Lines.Contains(line);
 	}
 
 	/// <summary>

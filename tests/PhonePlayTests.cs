@@ -9,6 +9,7 @@ using ObtaNo.Utility;
 using Registry;
 using UnityEngine;
 using Xunit;
+using static Steps;
 
 /// <summary>
 /// Play with phone controllers: the start's scenes with phones on, stepped by Engine.Step, and
@@ -42,22 +43,6 @@ public class PhonePlayTests : IDisposable
 		SettingsManager.UNRELIABLE_PORT = 9050;
 		SettingsManager.PING_TIMER_FREQ = 1000;
 		SettingsManager.SetRequiredVersion(new Version(1, 0, 0));
-	}
-
-	private static void StepUntil(Func<bool> done)
-	{
-		DateTime end = DateTime.Now.AddSeconds(5);
-		while (!done() && DateTime.Now < end)
-		{
-			Engine.Step(0.02f);
-			Thread.Sleep(5);
-		}
-		Assert.True(done());
-	}
-
-	private static bool Printed(Phone phone, string line)
-	{
-		lock (phone.Lines) return phone.Lines.Contains(line);
 	}
 
 	/// <summary>The height of the menu's marker.</summary>

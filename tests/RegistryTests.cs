@@ -8,6 +8,7 @@ using ObtaNo.IO;
 using Registry;
 using UnityEngine;
 using Xunit;
+using static Steps;
 
 // Registry discovery (web and socket) and app verification against the registry stand-in (issue 6).
 public class RegistryTests : IDisposable
@@ -71,17 +72,6 @@ public class RegistryTests : IDisposable
 			return client.GetStringAsync(WEB + "?" + query).Result;
 	}
 
-	/// <summary>Runs frames until done holds, for at most five seconds.</summary>
-	private static bool StepUntil(Func<bool> done)
-	{
-		for(int i = 0; i < 250 && !done(); i++)
-		{
-			Engine.Step(0.02f);
-			Thread.Sleep(20);
-		}
-		return done();
-	}
-
 	[Fact]
 	public void WebPollMakesAListedPhoneAvailableAndAnEmptyListGivesAnEmptyEvent()
 	{
@@ -90,7 +80,7 @@ public class RegistryTests : IDisposable
 		List<List<BMDevice>> found = new List<List<BMDevice>>();
 		service.DiscoveryComplete += found.Add;
 
-		Assert.True(StepUntil(() => found.Count == 1));
+		StepUntil(() => found.Count == 1);
 		iPhone phone = Assert.IsType<iPhone>(Assert.Single(found[0]));
 		Assert.Equal("p1", phone.GetDeviceId());
 		Assert.Equal("Phone", phone.GetDeviceName());
@@ -103,7 +93,7 @@ public class RegistryTests : IDisposable
 		// Gone from the list: the next poll, a check period later, gives an empty event.
 		Get("action=remove&app=app1&id=p1");
 		Engine.Step(UnityWebDiscoveryService.CheckUpdateDuration);
-		Assert.True(StepUntil(() => found.Count == 2));
+		StepUntil(() => found.Count == 2);
 		Assert.Empty(found[1]);
 	}
 
@@ -112,11 +102,11 @@ public class RegistryTests : IDisposable
 	{
 		Get("action=add&app=app1&" + PHONE);
 		UnityWebDiscoveryService service = WebHost();
-		Assert.True(StepUntil(() => DeviceStore.GetInstance().ContainsDevice("p1")));
+		StepUntil(() => DeviceStore.GetInstance().ContainsDevice("p1"));
 
 		service.KillDevice(DeviceStore.GetInstance().GetDevice("p1"));
 		Assert.False(DeviceStore.GetInstance().ContainsDevice("p1"));
-		Assert.True(StepUntil(() => Get("action=list&app=app1") == "[]"));
+		StepUntil(() => Get("action=list&app=app1") == "[]");
 	}
 
 	[Fact]
@@ -147,7 +137,7 @@ public class RegistryTests : IDisposable
 		module.AuthenticationErrorEvent += message => error = message;
 		module.AuthenticationCompleteEvent += verified => completed = true;
 
-		Assert.True(StepUntil(() => error != null));
+		StepUntil(() => error != null);
 		Assert.Equal(RegistryServer.REFUSAL, error);
 		Assert.False(module.IsAppVerified);
 		Assert.False(completed);
@@ -159,7 +149,7 @@ public class RegistryTests : IDisposable
 		SocketDiscoveryService.slotId = 0;
 		Host();
 
-		Assert.True(StepUntil(() => SocketDiscoveryService.slotId == 1));
+		StepUntil(() => SocketDiscoveryService.slotId == 1);
 		BMRegistryInfo info = Assert.Single(registry.Hosts());
 		Assert.Equal(DeviceManager.GetInstance().LocalDevice.GetDeviceId(), info.device.GetDeviceId());
 		Assert.Equal("app1", info.appID);
@@ -173,29 +163,29 @@ public class RegistryTests : IDisposable
 	{
 		SocketDiscoveryService.slotId = 0;
 		Host();
-		Assert.True(StepUntil(() => SocketDiscoveryService.slotId == 1));
+		StepUntil(() => SocketDiscoveryService.slotId == 1);
 		second = new SocketDiscoveryService(new UnityDevice("Second", "h2"));
 		second.StartDiscovery();
 		// The app's slot 1 is taken, so the registry gives this host slot 2.
-		Assert.True(StepUntil(() => SocketDiscoveryService.slotId == 2));
+		StepUntil(() => SocketDiscoveryService.slotId == 2);
 
 		BMConnection.ControllerDevices.Add(new iPhone("Phone", "p1"));
 		second.update();
-		Assert.True(StepUntil(() => registry.Hosts().Exists(h => h.device.GetDeviceId() == "h2" && h.slotID == 2 && h.currentPlayers == 1)));
+		StepUntil(() => registry.Hosts().Exists(h => h.device.GetDeviceId() == "h2" && h.slotID == 2 && h.currentPlayers == 1));
 		BMConnection.ControllerDevices.Clear();
 
 		second.remove();
-		Assert.True(StepUntil(() => registry.Hosts().Count == 1));
+		StepUntil(() => registry.Hosts().Count == 1);
 	}
 
 	[Fact]
 	public void APhonesConnectRequestAddsItAvailableAndLeavesAConnectedOneAlone()
 	{
 		Host();
-		Assert.True(StepUntil(() => registry.Hosts().Count == 1));
+		StepUntil(() => registry.Hosts().Count == 1);
 		Get("action=connect&app=app1&" + PHONE);
 		// BMConnection hears DeviceAdded and gives the device its connection.
-		Assert.True(StepUntil(() => Found("p1")));
+		StepUntil(() => Found("p1"));
 		iPhone phone = Assert.IsType<iPhone>(DeviceStore.GetInstance().GetDevice("p1"));
 		INetConnection connection = phone.GetConnection();
 		Assert.Equal(ConnectionState.AVAILABLE, phone.GetConnectionState());
@@ -204,7 +194,7 @@ public class RegistryTests : IDisposable
 		// Asked again while only available: the stored device keeps its address and its connection.
 		Get("action=connect&app=app1&" + PHONE.Replace("9053", "9063"));
 		Get("action=connect&app=app1&type=1&id=a1&name=Droid&localAddress=127.0.0.1&unreliablePort=9054&reliablePort=9055");
-		Assert.True(StepUntil(() => Found("a1")));
+		StepUntil(() => Found("a1"));
 		Assert.Same(phone, DeviceStore.GetInstance().GetDevice("p1"));
 		Assert.Equal(9053, phone.GetAddress().reliablePort);
 		Assert.Same(connection, phone.GetConnection());
@@ -213,7 +203,7 @@ public class RegistryTests : IDisposable
 		phone.UpdateConnectionState(ConnectionState.CONNECTED);
 		Get("action=connect&app=app1&" + PHONE);
 		Get("action=connect&app=app1&type=1&id=a2&name=Droid&localAddress=127.0.0.1&unreliablePort=9058&reliablePort=9059");
-		Assert.True(StepUntil(() => Found("a2")));
+		StepUntil(() => Found("a2"));
 		Assert.Same(phone, DeviceStore.GetInstance().GetDevice("p1"));
 		Assert.Equal(ConnectionState.CONNECTED, phone.GetConnectionState());
 	}
@@ -224,11 +214,11 @@ public class RegistryTests : IDisposable
 		Host();
 		second = new SocketDiscoveryService(new UnityDevice("Second", "h2"));
 		second.StartDiscovery();
-		Assert.True(StepUntil(() => registry.Hosts().Count == 2));
+		StepUntil(() => registry.Hosts().Count == 2);
 
 		second.StopDiscovery();
-		Assert.True(StepUntil(() => registry.Hosts().Count == 1));
+		StepUntil(() => registry.Hosts().Count == 1);
 		second.StartDiscovery();
-		Assert.True(StepUntil(() => registry.Hosts().Count == 2));
+		StepUntil(() => registry.Hosts().Count == 2);
 	}
 }
