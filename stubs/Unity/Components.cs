@@ -90,7 +90,6 @@ namespace UnityEngine
 		private static int nextId;
 		internal readonly int id = ++nextId;
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; } = true;
 
 		/// <summary>The box of the transform: its position, its scale as the size.</summary>
 		public Bounds bounds
@@ -118,7 +117,6 @@ namespace UnityEngine
 
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public float fieldOfView { get; set; } = 60;
-		public float depth { get; set; }
 	}
 
 	public class Light : Behaviour
@@ -133,7 +131,6 @@ namespace UnityEngine
 	public class AudioListener : Behaviour
 	{
 		public static float volume { get; set; } = 1;
-		public static bool pause { get; set; }
 	}
 
 	/// <summary>Keeps its fields; PlayOneShot only counts the clips it was asked to play.</summary>
@@ -141,18 +138,15 @@ namespace UnityEngine
 	{
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1;
-		public float pitch { get; set; } = 1;
 		public float pan { get; set; }
 		public float panLevel { get; set; } = 1;
 		public bool loop { get; set; }
 		public bool playOnAwake { get; set; } = true;
-		public bool mute { get; set; }
 		public bool isPlaying { get; private set; }
 		public int oneShots { get; private set; }
 
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
 		public void PlayOneShot(AudioClip clip) { oneShots++; }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { oneShots++; }
 	}

@@ -94,18 +94,12 @@ namespace UnityEngine
 			AddComponent<Transform>();
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
-
 		public Transform transform { get { return (Transform)components[0]; } }
 		public GameObject gameObject { get { return this; } }
 		public string tag { get { return objectTag; } set { objectTag = value; } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Light light { get { return GetComponent<Light>(); } }
 		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
@@ -213,11 +207,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(Type t)
-		{
-			return components.FirstOrDefault(t.IsInstanceOfType);
-		}
-
 		public T[] GetComponents<T>() where T : class
 		{
 			return components.OfType<T>().ToArray();
@@ -301,7 +290,6 @@ namespace UnityEngine
 		public AudioSource audio { get { return owner.audio; } }
 		public Renderer renderer { get { return owner.renderer; } }
 		public Collider collider { get { return owner.collider; } }
-		public Camera camera { get { return owner.camera; } }
 		public Light light { get { return owner.light; } }
 		public GUITexture guiTexture { get { return owner.guiTexture; } }
 		public GUIText guiText { get { return owner.guiText; } }
@@ -391,8 +379,6 @@ namespace UnityEngine
 		/// <summary>Set by LookAt; the engine draws nothing, so only the facing is kept.</summary>
 		public Vector3 forward { get; set; } = new Vector3(0, 0, 1);
 
-		public int childCount { get { return children.Count; } }
-
 		public Transform Find(string name)
 		{
 			foreach (Transform c in children) if (c.name == name) return c;
@@ -409,7 +395,6 @@ namespace UnityEngine
 
 		public void Rotate(Vector3 eulerAngles) { euler = euler + eulerAngles; }
 		public void Rotate(Vector3 eulerAngles, Space relativeTo) { euler = euler + eulerAngles; }
-		public void Translate(Vector3 translation) { position = position + translation; }
 
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 	}
@@ -514,20 +499,6 @@ namespace UnityEngine
 			invokes.RemoveAll(i => i.method == methodName);
 		}
 
-		public void CancelInvoke()
-		{
-			invokes.Clear();
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return invokes.Any(i => i.method == methodName);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
 	}
 
 	/// <summary>
@@ -554,11 +525,6 @@ namespace UnityEngine
 		public static void RegisterLevel(string name, Action builder)
 		{
 			levels[name] = builder;
-		}
-
-		public static bool HasLevel(string name)
-		{
-			return levels.ContainsKey(name);
 		}
 
 		/// <summary>Destroys every object, clears the time, input, prefs and levels: a fresh engine for a test.</summary>
