@@ -16,9 +16,6 @@ public class GoogleAnalytics
 	/// <summary>Every page view and event received, e.g. "pageview MainMenu" or "event Menu UI click".</summary>
 	public readonly List<string> Hits = new List<string>();
 
-	/// <summary>Also told of each hit when set.</summary>
-	public IGALogger logger;
-
 	public void logPageView(string page)
 	{
 		Record("pageview " + page);
@@ -38,7 +35,6 @@ public class GoogleAnalytics
 	{
 		Hits.Add(hit);
 		Console.WriteLine("[Analytics] " + hit);
-		if (logger != null) logger.log(hit);
 	}
 }
 

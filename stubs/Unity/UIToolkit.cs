@@ -266,12 +266,6 @@ public class UIButton : UISprite
 		return create(file, highlightedFile, 0, 0);
 	}
 
-	/// <summary>The file shown now: the highlighted one while pressed.</summary>
-	public string currentFile
-	{
-		get { return highlighted && highlightedFile != null ? highlightedFile : file; }
-	}
-
 	/// <summary>Whether the screen point (pixels from the bottom left) is inside the button.</summary>
 	public bool hitTest(Vector2 point)
 	{

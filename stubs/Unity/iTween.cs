@@ -117,20 +117,6 @@ public class iTween : MonoBehaviour
 		foreach (iTween t in target.GetComponents<iTween>()) Destroy(t);
 	}
 
-	/// <summary>Ends the object's tweens that were given this "name".</summary>
-	public static void StopByName(GameObject target, string name)
-	{
-		if (!target) return;
-		foreach (iTween t in target.GetComponents<iTween>())
-			if (t.tweenName == name) Destroy(t);
-	}
-
-	/// <summary>How many tweens the object has.</summary>
-	public static int Count(GameObject target)
-	{
-		return target ? target.GetComponents<iTween>().Length : 0;
-	}
-
 	/// <summary>Creates the (invisible) camera fade object if there is none; the fade starts clear.</summary>
 	public static GameObject CameraFadeAdd()
 	{
