@@ -23,7 +23,6 @@ namespace ObtaNo
 
 	public class BMButtonStates
 	{
-		public static string DOWN_STATE = "down";
 		public static string UP_STATE = "up";
 	}
 }

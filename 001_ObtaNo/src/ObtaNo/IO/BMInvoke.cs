@@ -86,11 +86,6 @@ namespace ObtaNo.IO
 		{
 		}
 
-		public StringLiteral(string value)
-		{
-			this.value = value;
-		}
-
 		public void WriteExternal(BMStream output)
 		{
 			output.WriteUTF(value);

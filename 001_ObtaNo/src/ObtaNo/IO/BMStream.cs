@@ -35,12 +35,6 @@ namespace ObtaNo.IO
 			get { return length; }
 		}
 
-		public int Position
-		{
-			get { return position; }
-			set { position = value; }
-		}
-
 		public byte[] ToArray()
 		{
 			byte[] result = new byte[length];
