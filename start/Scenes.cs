@@ -118,13 +118,7 @@ public static class Scenes
 
 	private static void Credits()
 	{
-		MainCamera(new Vector3(0, 0, -14), false, false);
-		Managers();
-		Common(true);
-
-		GameObject menu = MenuObject("UIToolKit", null);
-		SetMenu(menu.AddComponent<CreditsMenu>());
-		menu.SetActive(true);
+		MenuLevel<CreditsMenu>();
 
 		// The studio's links are GUITexture buttons that ButtonManager presses.
 		GameObject links = new GameObject("Links");
@@ -137,12 +131,18 @@ public static class Scenes
 
 	private static void Controls()
 	{
+		MenuLevel<ControlsMenu>();
+	}
+
+	/// <summary>A level that is only its menu.</summary>
+	private static void MenuLevel<T>() where T : Menu
+	{
 		MainCamera(new Vector3(0, 0, -14), false, false);
 		Managers();
 		Common(true);
 
 		GameObject menu = MenuObject("UIToolKit", null);
-		SetMenu(menu.AddComponent<ControlsMenu>());
+		SetMenu(menu.AddComponent<T>());
 		menu.SetActive(true);
 	}
 
