@@ -12,7 +12,7 @@ using UnityEngine;
 /// </summary>
 public static class Program
 {
-	private const string USAGE = "usage: dotnet run --project start -- [--web | --website] [--phones [--discovery udp|socket|web] [--registry 127.0.0.1]] [--debug] [--screenshots] [--fps N] [--fast]";
+	private const string USAGE = "usage: dotnet run --project start -- [--web | --website] [--phones [--discovery udp|socket|web] [--registry 127.0.0.1]] [--debug] [--debug-modifiers] [--screenshots] [--fps N] [--fast]";
 
 	private static int _fps = 50;
 	private static bool _fast;
@@ -31,6 +31,7 @@ public static class Program
 				case "--phones": options.phones = true; break;
 				case "--screenshots": options.screenshots = true; break;
 				case "--debug": Constants.DEBUG = true; break;
+				case "--debug-modifiers": Constants.DEBUG_MODIFIERS = true; break;
 				case "--fast": _fast = true; break;
 				case "--discovery":
 					DiscoveryKind kind;

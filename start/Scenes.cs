@@ -177,13 +177,7 @@ public static class Scenes
 		GameObject walls = Court(new GameObject("Walls").AddComponent<WallControl>());
 		new GameObject("BallHole").transform.position = new Vector3(0, -4, 0);
 		GameObject shadow = new GameObject("Ball Shadow");
-		GameObject powerBar = new GameObject("PowerBar");
-		powerBar.transform.position = new Vector3(-6, -3, -8);
-		powerBar.transform.localScale = new Vector3(1, 0, 1);
-		GameObject bar = new GameObject("bar");
-		bar.transform.parent = powerBar.transform;
-		bar.transform.localPosition = Vector3.zero;
-		bar.AddComponent<MeshRenderer>().material.color = new Color(1, 0.5f, 0);
+		GameObject powerBar = PowerBar("PowerBar", new Vector3(-6, -3, -8));
 		GameObject powerShotMessage = new GameObject("PowerShotMessage");
 		powerShotMessage.AddComponent<TextMesh>().text = "Power shot ready: " + Constants.POWERUP_KEY;
 
@@ -202,7 +196,15 @@ public static class Scenes
 		pointLight.transform.parent = ball.transform;
 		pointLight.transform.localPosition = Vector3.zero;
 		pointLight.AddComponent<Light>().range = 1.1f;
-		BallControl bc = ball.AddComponent<BallControl>();
+		BallControl bc;
+		if(twoPlayers)
+		{
+			// In split screen player 2 has a power bar too, on their side.
+			BallControlSplitScreen splitBall = ball.AddComponent<BallControlSplitScreen>();
+			splitBall.powerBarP2 = PowerBar("PowerBarP2", new Vector3(6, -3, 8)).transform;
+			bc = splitBall;
+		}
+		else bc = ball.AddComponent<BallControl>();
 		bc.shadowParent = shadow.transform;
 		bc.collisionSounds = new AudioClip[] { Clip("wall"), Clip("wall2"), Clip("wall3"), Clip("goal1"), Clip("goal2"), Clip("paddle") };
 		bc.powerUp = Clip("powerUp");
@@ -294,7 +296,7 @@ public static class Scenes
 			wd.ball = ball.transform;
 			wd.paddle1 = paddle1;
 			wd.paddle2 = paddle2;
-			// GameManager switches it on at match point.
+			// GameManager switches it on when both players are at match point.
 			wd.enabled = false;
 		}
 
@@ -437,7 +439,7 @@ public static class Scenes
 		return go;
 	}
 
-	/// <summary>The four walls around the table; the match's walls are children of its WallControl.</summary>
+	/// <summary>The walls around the table; the match's walls, back walls too, are children of its WallControl.</summary>
 	private static GameObject Court(WallControl control)
 	{
 		Transform parent = control == null ? null : control.transform;
@@ -453,8 +455,8 @@ public static class Scenes
 			edge.transform.localPosition = Vector3.zero;
 			edge.transform.localScale = new Vector3(WALL, 1, 1);
 		}
-		Box("WallBack1", "WallBack1", new Vector3(0, 0, -BACK_Z), new Vector3(2 * COURT_X, 2 * COURT_Y, 1), null);
-		Box("WallBack2", "WallBack2", new Vector3(0, 0, BACK_Z), new Vector3(2 * COURT_X, 2 * COURT_Y, 1), null);
+		Box("WallBack1", "WallBack1", new Vector3(0, 0, -BACK_Z), new Vector3(2 * COURT_X, 2 * COURT_Y, 1), parent);
+		Box("WallBack2", "WallBack2", new Vector3(0, 0, BACK_Z), new Vector3(2 * COURT_X, 2 * COURT_Y, 1), parent);
 		if(control == null) return null;
 
 		control.gameObject.AddComponent<AudioSource>();
@@ -463,6 +465,19 @@ public static class Scenes
 		control.wallTop = top;
 		control.wallBottom = bottom;
 		return control.gameObject;
+	}
+
+	/// <summary>A power bar, empty: its height is the charge, and its "bar" child has the colour.</summary>
+	private static GameObject PowerBar(string name, Vector3 position)
+	{
+		GameObject powerBar = new GameObject(name);
+		powerBar.transform.position = position;
+		powerBar.transform.localScale = new Vector3(1, 0, 1);
+		GameObject bar = new GameObject("bar");
+		bar.transform.parent = powerBar.transform;
+		bar.transform.localPosition = Vector3.zero;
+		bar.AddComponent<MeshRenderer>().material.color = new Color(1, 0.5f, 0);
+		return powerBar;
 	}
 
 	private static GameObject Spotlights(string name, float z)

@@ -61,11 +61,11 @@ static class GameRun
 	}
 
 	/// <summary>Puts the ball behind a paddle, into the back wall at z (8.8 scores for player 1, -8.8 for player 2).</summary>
-	public static void Goal(float z)
+	public static void Goal(float z, float x = 0)
 	{
 		BallControl ball = Find<BallControl>("Ball");
 		ball.direction = new Vector3(0, 0, z > 0 ? 1 : -1);
-		ball.transform.position = new Vector3(0, 0, z);
+		ball.transform.position = new Vector3(x, 0, z);
 		Run(0.02f);
 	}
 }

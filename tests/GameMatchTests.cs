@@ -99,6 +99,31 @@ public class GameMatchTests
 	}
 
 	[Fact]
+	public void SplitScreenPlayer2PowerShotNeedsAFullBar()
+	{
+		GameRun.Load("TwoPlayerSplitScreen");
+		GameRun.Run(3.4f);
+		BallControl ball = GameRun.Find<BallControl>("Ball");
+		Transform powerBarP2 = GameObject.Find("PowerBarP2").transform;
+		for(int hit = 1; hit <= Constants.POWERUP_TRIGGER; hit++)
+		{
+			// Not yet full: player 2's key does nothing.
+			GameRun.Hit("Paddle1");
+			GameRun.Press("PowerShotP2");
+			GameRun.Hit("Paddle2");
+			Assert.Equal(10f, ball.speed);
+		}
+		GameRun.Run(0.6f);
+		Assert.Equal(1f, powerBarP2.localScale.y);
+
+		GameRun.Press("PowerShotP2");
+		GameRun.Hit("Paddle2");
+		Assert.Equal(20f, ball.speed);
+		GameRun.Hit("Paddle1");
+		Assert.Equal(10f, ball.speed);
+	}
+
+	[Fact]
 	public void PracticeCountsBareScoresAndNeverEnds()
 	{
 		GameRun.Load("Practice");
@@ -107,11 +132,15 @@ public class GameMatchTests
 		GameRun.Goal(8.8f);
 		GameRun.Run(3.5f);
 		GameRun.Goal(8.8f);
+		// The back walls widen with the side walls, so a ball sent wide after ExpandWalls scores.
+		GameManager.Instance.SpawnModifier(1);
 		GameRun.Run(3.5f);
 		Assert.Equal("2", GameRun.Find<TextMesh>("Player1Score").text);
 		Assert.Equal("0", GameRun.Find<TextMesh>("Player2Score").text);
 		Assert.False(GameManager.Instance.gameOver);
 		Assert.Empty(GameRun.Sprites());
+		GameRun.Goal(8.8f, -8);
+		Assert.Equal("3", GameRun.Find<TextMesh>("Player1Score").text);
 	}
 
 	[Fact]
@@ -190,16 +219,20 @@ public class GameMatchTests
 		Assert.Equal(1f, cam.rect.height);
 		Assert.Null(GameObject.Find("BG Camera"));
 
-		// At match point, a ball that no paddle can reach before the back wall: slow motion.
-		Assert.False(GameRun.Find<WinDetection>("WinDetection").enabled);
-		for(int i = 1; i < PrefManager.MatchLength; i++) EventManager.Instance.Player2Scored();
+		// A ball that no paddle can reach before the back wall: at 4/3 the trailing player's goal
+		// doesn't end the match and the game runs on; from 4/4 it does, in slow motion.
+		for(int i = 1; i < PrefManager.MatchLength; i++) EventManager.Instance.Player1Scored();
+		for(int i = 2; i < PrefManager.MatchLength; i++) EventManager.Instance.Player2Scored();
 		Input.mousePosition = Vector3.zero;
-		GameRun.Run(0.1f);
 		BallControl ball = GameRun.Find<BallControl>("Ball");
-		ball.direction = new Vector3(0, 0, -1);
-		ball.transform.position = new Vector3(3, 2, -5);
-		GameRun.Run(0.1f);
-		Assert.Equal(0.2f, Time.timeScale);
+		for(int goal = 1; goal <= 2; goal++)
+		{
+			GameRun.Run(goal == 1 ? 0.1f : 4);
+			ball.direction = new Vector3(0, 0, -1);
+			ball.transform.position = new Vector3(3, 2, -5);
+			GameRun.Run(0.1f);
+			Assert.Equal(goal == 1 ? 1f : 0.2f, Time.timeScale);
+		}
 		Assert.False(GameRun.Find<PaddleControl>("Paddle1").enabled);
 	}
 }

@@ -176,8 +176,8 @@ public class GameManager : MonoBehaviour {
 				player2ScoreText2.text = _player2Score + "/" + _maxScore;
 			}
 			
-			// At match point the next goal can end the match, so the slow motion for a certain goal is switched on.
-			if(_player1Score == _maxScore - 1 || _player2Score == _maxScore - 1){
+			// With both players at match point every goal ends the match, so the slow motion for a certain goal is switched on.
+			if(_player1Score == _maxScore - 1 && _player2Score == _maxScore - 1){
 				WinDetection winDetection = (WinDetection)FindObjectOfType(typeof(WinDetection));
 				if(winDetection != null) winDetection.enabled = true;
 			}
