@@ -5,6 +5,7 @@ using System.Threading;
 using ObtaNo.Devices;
 using ObtaNo.Discovery;
 using ObtaNo.IO;
+using ObtaNo.Utility;
 using Registry;
 using UnityEngine;
 using Xunit;
@@ -22,6 +23,7 @@ public class RegistryTests : IDisposable
 	private readonly BMAddress registryAddress = SocketDiscoveryService.RegistryServiceAddress;
 	// A second host next to the one BMConnection makes.
 	private SocketDiscoveryService second;
+	private Phone phone;
 
 	public RegistryTests()
 	{
@@ -35,6 +37,7 @@ public class RegistryTests : IDisposable
 	public void Dispose()
 	{
 		if(second != null) second.Dispose();
+		if(phone != null) phone.Quit();
 		Engine.Reset();
 		registry.Stop();
 		SettingsManager.UID = uid;
@@ -220,5 +223,63 @@ public class RegistryTests : IDisposable
 		StepUntil(() => registry.Hosts().Count == 1);
 		second.StartDiscovery();
 		StepUntil(() => registry.Hosts().Count == 2);
+	}
+
+	[Fact]
+	public void APhoneFromTheSocketRegistryHasItsTouchesRead()
+	{
+		Host();
+		StepUntil(() => registry.Hosts().Count == 1);
+		Get("action=connect&app=app1&" + PHONE);
+		StepUntil(() => Found("p1"));
+		Assert.Equal(0, ((TouchDevice)DeviceStore.GetInstance().GetDevice("p1")).touchCount);
+	}
+
+	[Theory]
+	[InlineData("socket")]
+	[InlineData("web")]
+	public void ARegistryPhonesTouchesAndTiltReachItsDevice(string kind)
+	{
+		phone = new Phone("127.0.0.1", SettingsManager.UNRELIABLE_PORT, "Phone", "p1", DeviceType.iPhone, "app1", 480, 320);
+		phone.Start();
+		if(kind == "web")
+		{
+			phone.Register("127.0.0.1:8080", kind);
+			WebHost();
+		}
+		else
+		{
+			Host();
+			StepUntil(() => registry.Hosts().Count == 1);
+			phone.Register("127.0.0.1:8080", kind);
+		}
+		StepUntil(() => Found("p1"));
+		TouchDevice device = (TouchDevice)DeviceStore.GetInstance().GetDevice("p1");
+		BMConnection.getInstance().ConnectDevice(device);
+		StepUntil(() => phone.Connected && BMConnection.ControllerDevices.Contains(device));
+
+		phone.Touch(10, 20, 1);
+		phone.Tilt(1, 2, 3);
+		StepUntil(() => device.touchCount == 1 && device.acceleration.z == 3);
+	}
+
+	[Fact]
+	public void AnAvailableWebPhoneNoLongerListedLeavesThePanelAndAConnectedOneStays()
+	{
+		DeviceLabel.deviceList = new List<DeviceLabel>();
+		Get("action=add&app=app1&" + PHONE);
+		Get("action=add&app=app1&type=1&id=a1&name=Droid&localAddress=127.0.0.1&unreliablePort=9054&reliablePort=9055");
+		WebHost();
+		StepUntil(() => DeviceLabel.deviceList.Count == 2);
+		BMDevice connected = DeviceStore.GetInstance().GetDevice("p1");
+		connected.UpdateConnectionState(ConnectionState.CONNECTED);
+
+		Get("action=remove&app=app1&id=p1");
+		Get("action=remove&app=app1&id=a1");
+		Engine.Step(UnityWebDiscoveryService.CheckUpdateDuration);
+		StepUntil(() => DeviceLabel.deviceList.Count == 1);
+		Assert.Same(connected, DeviceLabel.deviceList[0].device);
+		Assert.False(DeviceStore.GetInstance().ContainsDevice("a1"));
+		Assert.Same(connected, DeviceStore.GetInstance().GetDevice("p1"));
 	}
 }

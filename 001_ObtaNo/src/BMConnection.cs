@@ -104,7 +104,8 @@ public partial class BMConnection : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each web poll lists the phones anew: the ones not stored yet are found.
+	/// Each web poll lists the phones anew: the ones not stored yet are found, and the stored ones
+	/// still only available that are no longer listed are killed.
 	/// </summary>
 	private void OnWebDevicesFound(List<BMDevice> devices)
 	{
@@ -113,6 +114,10 @@ public partial class BMConnection : MonoBehaviour
 			if (DeviceStore.GetInstance().ContainsDevice(device.GetDeviceId())) continue;
 			DeviceStore.GetInstance().AddDevice(device);
 			OnDeviceAdded(device);
+		}
+		foreach (BMDevice stored in DeviceStore.GetInstance().ToList())
+		{
+			if (stored.GetConnectionState() == ConnectionState.AVAILABLE && !devices.Exists(d => d.GetDeviceId() == stored.GetDeviceId())) DeviceManager.GetInstance().KillDevice(stored);
 		}
 	}
 

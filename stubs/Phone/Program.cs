@@ -40,6 +40,7 @@ public class Phone : ISocketListener
 	private int sequence;
 	private int callId;
 	private volatile bool silent;
+	private bool registered;
 	private Dictionary<string, byte[]> byteSets = new Dictionary<string, byte[]>();
 	private Dictionary<string, int> byteCounts = new Dictionary<string, int>();
 
@@ -89,7 +90,7 @@ public class Phone : ISocketListener
 		touch.WriteInt(0);
 		TouchSet set = new TouchSet();
 		set.ReadExternal(new BMStream(touch.ToArray()));
-		udp.Send(NewPacket(PacketType.DATA, TOUCH_CHANNEL, set), hostAddress);
+		SendData(NewPacket(PacketType.DATA, TOUCH_CHANNEL, set));
 	}
 
 	public void Tilt(double x, double y, double z)
@@ -98,7 +99,7 @@ public class Phone : ISocketListener
 		tilt.x = x;
 		tilt.y = y;
 		tilt.z = z;
-		udp.Send(NewPacket(PacketType.DATA, ACCELERATION_CHANNEL, tilt), hostAddress);
+		SendData(NewPacket(PacketType.DATA, ACCELERATION_CHANNEL, tilt));
 	}
 
 	/// <summary>
@@ -191,6 +192,7 @@ public class Phone : ISocketListener
 	public void Register(string registry, string kind)
 	{
 		string action = kind == "socket" ? "connect" : kind == "remove" ? "remove" : "add";
+		registered = true;
 		string url = "http://" + registry + "/bmregistry/BMRegistry?action=" + action + "&app=" + Uri.EscapeDataString(uid)
 			+ "&type=" + (int)type + "&id=" + Uri.EscapeDataString(id) + "&name=" + Uri.EscapeDataString(name)
 			+ "&localAddress=127.0.0.1&unreliablePort=" + udp.Port + "&reliablePort=" + ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -236,6 +238,16 @@ public class Phone : ISocketListener
 		byteSets.Remove(chunk.setId);
 		Print("bytes " + chunk.setId + " (" + chunk.total + "): " + Encoding.UTF8.GetString(bytes));
 		Call("onControlSchemeParsed");
+	}
+
+	/// <summary>
+	/// Touches and tilts go by UDP to the host's discovery port; a phone that came through a
+	/// registry, where nothing listens on that port, sends them on the host's connection.
+	/// </summary>
+	private void SendData(Packet packet)
+	{
+		if (registered) SendOnSocket(packet);
+		else udp.Send(packet, hostAddress);
 	}
 
 	private bool SendOnSocket(Packet packet)

@@ -271,6 +271,8 @@ namespace ObtaNo.Discovery {
 				} else {
 					device.SetAddress(clientInfo.address);
 					device.CreateChannels(clientInfo.address);
+					// The device was read through its parameterless constructor, which sets no touch manager.
+					((TouchDevice)device).TouchManager = new DefaultTouchManager();
 				}
 				
 				// Both paths leave the device AVAILABLE. AddDevice then stores it under its id,
