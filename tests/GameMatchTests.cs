@@ -201,6 +201,14 @@ public class GameMatchTests
 		Assert.Equal(0, PrefManager.SoundOn);
 		Assert.Equal(0f, AudioListener.volume);
 		Assert.Equal("gui_SoundOff.png", GameObject.Find("Sound").guiTexture.texture.name);
+		// A press dragged off the toggle before release changes nothing.
+		Input.mousePosition = new Vector3(830, 100, 0);
+		Input.Hold("mouse0");
+		GameRun.Run(0.04f);
+		Input.mousePosition = new Vector3(600, 600, 0);
+		Input.Release("mouse0");
+		GameRun.Run(0.04f);
+		Assert.Equal(0, PrefManager.SoundOn);
 		GameRun.Click(830, 140);
 		Assert.False(cam.GetComponent<BlurEffect>().enabled || cam.GetComponent<Vignetting>().enabled);
 		GameRun.Click(830, 140);

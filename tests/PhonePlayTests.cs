@@ -86,7 +86,12 @@ public class PhonePlayTests : IDisposable
 		registry.Start();
 		GameRun.Load("Splash", new Scenes.Options { phones = true });
 		Assert.True(Constants.USING_OBTANO);
+		// Player 2's handler starts late: player 1 takes the first phone on its own.
+		GameObject late = GameObject.Find("ObtaNoMessageHandler2");
+		late.SetActive(false);
 		TouchDevice a = Connect("A");
+		Assert.Same(a, Player(1).myDevice);
+		late.SetActive(true);
 		TouchDevice b = Connect("B");
 		Assert.Same(a, Player(1).myDevice);
 		Assert.Same(b, Player(2).myDevice);
@@ -216,5 +221,8 @@ public class PhonePlayTests : IDisposable
 
 		phones[0].Quit();
 		StepUntil(() => GameManager.Instance.Paused && Player(1).myDevice == null);
+		// The freed player takes the next phone.
+		TouchDevice c = Connect("C");
+		StepUntil(() => Player(1).myDevice == c);
 	}
 }

@@ -117,17 +117,25 @@ public class RegistryTests : IDisposable
 	{
 		Get("action=add&app=app1&type=1&id=a1&name=Droid&localAddress=127.0.0.1&unreliablePort=9054&reliablePort=9055");
 		Get("action=add&app=app1&type=5&id=pc&name=PC&localAddress=127.0.0.1&unreliablePort=9056&reliablePort=9057");
-		WebGetDevicesOperation operation = new WebGetDevicesOperation(WEB);
 		List<BMDevice> found = null;
-		using(ManualResetEventSlim done = new ManualResetEventSlim())
+		Action<string> discover = url =>
 		{
-			operation.DiscoveryComplete += list => { found = list; done.Set(); };
-			operation.Execute();
-			Assert.True(done.Wait(5000));
-		}
+			WebGetDevicesOperation operation = new WebGetDevicesOperation(url);
+			using(ManualResetEventSlim done = new ManualResetEventSlim())
+			{
+				operation.DiscoveryComplete += list => { found = list; done.Set(); };
+				operation.Execute();
+				Assert.True(done.Wait(5000));
+			}
+		};
+		discover(WEB);
 		Android droid = Assert.IsType<Android>(Assert.Single(found));
 		Assert.Equal("a1", droid.GetDeviceId());
 		Assert.Equal(ConnectionState.AVAILABLE, droid.GetConnectionState());
+
+		// A page the registry does not have completes the discovery with no list.
+		discover("http://127.0.0.1:8080/bmregistry/none");
+		Assert.Null(found);
 	}
 
 	[Fact]

@@ -145,12 +145,17 @@ public class WireTests
 		Assert.Equal(160f, phone.touches[0].position.x);
 		Assert.Equal(0.25f, phone.touches[0].NormalisedPosition.y);
 		Assert.Equal(2, phone.touches[1].touchID);
+		TouchState moved = phone.touches[0].clone(1);
+		Assert.Equal(0.25f, moved.NormalisedPosition.y);
+		Assert.NotSame(phone.touches[0].position, moved.position);
 
 		Packet acceleration = NewPacket(1, new AccelerationState { x = 0.5, y = -1, z = 0.25 });
 		acceleration.Sequence = 5;
 		phone.ProcessPacket(Wire(acceleration));
 		Assert.Single(accelerated);
 		Assert.Equal(new Vector3(0.5f, -1, 0.25f), phone.acceleration);
+		// A channel that nobody listens to yet takes an acceleration message too.
+		new AccelerationChannel(1).HandleInternalMessage(null, "AccelerationEvent", new AccelerationState());
 
 		// The acceleration channel is unreliable: an older packet is dropped.
 		Packet late = NewPacket(1, new AccelerationState { x = 9 });

@@ -216,9 +216,10 @@ public class BMDevicesAvailable : MonoBehaviour {
 	
 	
 	public void hide(){
-		// Stopping first keeps a running fade-in from competing with this fade-out on the same
-		// fields.
+		// Stopping first keeps a running fade-in, or the content fade-in still waiting in
+		// delayAlpha, from competing with this fade-out on the same fields.
 		BMiTween.Stop(this.gameObject);
+		StopAllCoroutines();
 		// The "onupdate" strings must match the OnUpdateBG and OnUpdateAlpha method names, or the
 		// tween will no longer change the field.
 		BMiTween.ValueTo(this.gameObject, BMiTween.Hash(new object[] { "from", this.bgAlpha, "to", 0, "onupdate", "OnUpdateBG", "name", "bgAlpha", "time", 0.25f, "ignoretimescale", true, "easetype", BMiTween.EaseType.easeOutSine }));

@@ -457,7 +457,7 @@ public class BallControl : MonoBehaviour
 		_gameEnabled = false;
 		
 		// reset ball transform
-		_myTransform.rotation = new Quaternion(0, 0, 0, 0);
+		_myTransform.rotation = new Quaternion(0, 0, 0, 1);
 		
 		// dir sets which side the ball serves toward, with a small random tilt on x and y.
 		direction = new Vector3(Random.Range(-0.05f, 0.05f), Random.Range(-0.05f, 0.05f), dir); // random angle!

@@ -95,6 +95,7 @@ public class ControlsMenu : Menu
 		switch(sender.id)
 		{
 			case BACK:
+				if(!_inputEnabled) break;
 				_inputEnabled = false;
 				GameManager.ShowOptionsFirst = true;
 				_pendingLevel = "MainMenu";

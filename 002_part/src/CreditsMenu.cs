@@ -152,8 +152,9 @@ public class CreditsMenu : Menu
                 SceneTracker.TrackEvent(Application.loadedLevelName, "External Link", "twitter zenmetia");
 				break;
 			case BACK:// gui_back_credits.png
-				// Input is turned off before the fade starts, so the back handler cannot queue a
+				// Input is turned off before the fade starts, so a second back cannot queue a
 				// second load.
+				if(!_inputEnabled) break;
 				_inputEnabled = false;
 				_pendingLevel = "MainMenu";
 				LoadLevel();

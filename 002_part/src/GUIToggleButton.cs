@@ -25,6 +25,8 @@ public class GUIToggleButton : GUIButton
 	
 	public override void MouseUp(bool loadLevel)
 	{
+		// A press released off the button is cancelled, as in GUIButton.
+		if(!loadLevel) return;
 		// Wraps to 0 after the last entry. For example, with 4 textures the index runs 3, then 0.
 		_index++;
 		if (_index == textures.Length) 

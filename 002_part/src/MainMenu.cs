@@ -241,8 +241,7 @@ private const string SINGLE_PLAYER = "singlePlayer";
 	}
 
 	/// <summary>
-	/// Passing false detaches the handlers before the scene changes. The stats button is attached
-	/// on add but is not in the remove list.
+	/// Passing false detaches the handlers before the scene changes.
 	/// </summary>
 	private void AddMainMenuListeners(bool doAdd)
 	{
@@ -261,6 +260,7 @@ private const string SINGLE_PLAYER = "singlePlayer";
 			_singlePlayer.onTouchUpInside -= HandleButtonClick;
 			_splitScreen.onTouchUpInside -= HandleButtonClick;
 			_practiceMode.onTouchUpInside -= HandleButtonClick;
+			_stats.onTouchUpInside -= HandleButtonClick;
 			_options.onTouchUpInside -= HandleButtonClick;
 			_credits.onTouchUpInside -= HandleButtonClick;
 			_exit.onTouchUpInside -= HandleButtonClick;
@@ -593,6 +593,8 @@ private const string SINGLE_PLAYER = "singlePlayer";
 	/// </summary>
 	private void TransitionMainMenuOut(string level)
 	{
+		// A touch while the buttons are still animating is ignored, so only one animation walks _btnIndex.
+		if (!_inputEnabled) return;
 		RemoveAllStats();
 		StopCoroutine("CheckForInput");
 		_inputEnabled = false;
@@ -677,6 +679,7 @@ private const string SINGLE_PLAYER = "singlePlayer";
 
 	private void TransitionOptionsMenuOut(string level)
 	{
+		if (!_inputEnabled) return;
 		StopCoroutine("CheckForInput");
 		_inputEnabled = false;
 		_pendingLevel = level;

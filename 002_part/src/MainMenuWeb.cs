@@ -175,6 +175,7 @@ public class MainMenuWeb : Menu {
 			_singlePlayer.onTouchUpInside -= HandleButtonClick;
 			_splitScreen.onTouchUpInside -= HandleButtonClick;
 			_practiceMode.onTouchUpInside -= HandleButtonClick;
+			_stats.onTouchUpInside -= HandleButtonClick;
 			_options.onTouchUpInside -= HandleButtonClick;
 			_credits.onTouchUpInside -= HandleButtonClick;
 		}
@@ -401,6 +402,8 @@ public class MainMenuWeb : Menu {
 	}
 	
 	private void TransitionMainMenuOut(string level) {
+		// A touch while the buttons are still animating is ignored, so only one animation walks _btnIndex.
+		if (!_inputEnabled) return;
 		// Stats sprites are not part of the button list, so they are destroyed here, or they would
 		// stay on screen over the next menu.
 		RemoveAllStats();
@@ -478,6 +481,7 @@ public class MainMenuWeb : Menu {
 	}
 	
 	private void TransitionOptionsMenuOut(string level) {
+		if (!_inputEnabled) return;
 		StopCoroutine("CheckForInput");
 		_inputEnabled = false;
 		

@@ -468,6 +468,8 @@ public class MainMenuWebsite : Menu
 
     private void TransitionMainMenuOut(string level)
     {
+        // A touch while the buttons are still animating is ignored, so only one animation walks _btnIndex.
+        if (!_inputEnabled) return;
         // Input is stopped before the out-animation so that the index cannot change while sprites
         // are being hidden.
         StopCoroutine("CheckForInput");
@@ -557,6 +559,7 @@ public class MainMenuWebsite : Menu
 
     private void TransitionOptionsMenuOut(string level)
     {
+        if (!_inputEnabled) return;
         StopCoroutine("CheckForInput");
         _inputEnabled = false;
 

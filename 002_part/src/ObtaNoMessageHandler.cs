@@ -165,10 +165,9 @@ public class ObtaNoMessageHandler : MonoBehaviour {
 			Debug.Log ("OnDeviceStateChange: myDevice=" + myDevice );
 			Debug.Log ("OnDeviceStateChange: deviceIsSet=" + deviceIsSet);
 			Debug.Log ("OnDeviceStateChange: device.GetDeviceId=" + device.GetDeviceId());
-			// These lines read BMHandler1 and BMHandler2 directly, so both must be registered
-			// before any non-connecting state change arrives.
-			Debug.Log ("OnDeviceStateChange: BMHandler1.myDevice is device=" + (BMHandler1.myDevice == device));
-			Debug.Log ("OnDeviceStateChange: BMHandler2.myDevice is device=" + (BMHandler2.myDevice == device));
+			// The other handler may not have registered yet.
+			Debug.Log ("OnDeviceStateChange: BMHandler1.myDevice is device=" + (BMHandler1 != null && BMHandler1.myDevice == device));
+			Debug.Log ("OnDeviceStateChange: BMHandler2.myDevice is device=" + (BMHandler2 != null && BMHandler2.myDevice == device));
 			Debug.Log ("----------------------------------------------------------------------------------------------------");
 		}
 		switch (toState) {
@@ -177,15 +176,15 @@ public class ObtaNoMessageHandler : MonoBehaviour {
 		case ConnectionState.CONNECTED:
 			// Player 1 takes the first connected device player 2 does not hold; _deviceIsSet stops
 			// it taking a second one.
-			if (playerNum == 1 && !_deviceIsSet && (BMHandler2.myDevice != device)) {
+			if (playerNum == 1 && !_deviceIsSet && (BMHandler2 == null || BMHandler2.myDevice != device)) {
 				_deviceIsSet=true;
-				Debug.Log ("OnDeviceStateChange - ConnectionState.CONNECTED: Setting Device: Player " + playerNum + ", player 2 device is null="+(BMHandler2.myDevice == null) + ", Device ID=" + device.GetDeviceId());
+				Debug.Log ("OnDeviceStateChange - ConnectionState.CONNECTED: Setting Device: Player " + playerNum + ", player 2 device is null="+(BMHandler2 == null || BMHandler2.myDevice == null) + ", Device ID=" + device.GetDeviceId());
 				// The cast gives null for a device that is not a TouchDevice, and Update then
 				// skips touch handling.
 				myDevice = device as TouchDevice;
 				BMConnection.getInstance().SetControlMode(myDevice, ControlMode.TOUCH, "");
 				StartCoroutine(SetTouchInterval (myDevice));
-			} else if ((playerNum == 2 && !_deviceIsSet) && (BMHandler1.myDevice != device) && (BMHandler1.myDevice != null)){
+			} else if ((playerNum == 2 && !_deviceIsSet) && BMHandler1 != null && (BMHandler1.myDevice != device) && (BMHandler1.myDevice != null)){
 				_deviceIsSet=true;
 				Debug.Log ("OnDeviceStateChange - ConnectionState.CONNECTED: Setting Device: Player " + playerNum + ", player 1 device is null="+(BMHandler1.myDevice == null) + ",  Device ID=" + device.GetDeviceId());
 				myDevice = device as TouchDevice;
@@ -200,9 +199,10 @@ public class ObtaNoMessageHandler : MonoBehaviour {
 				GameManager.Instance.Pause();
 			}
 			// Any disconnect pauses the game, but only the handler that owned this device clears
-			// it. _deviceIsSet stays true, so this handler does not claim a device again.
+			// it, and may then claim the next device that connects.
 			if (myDevice == device) {
 				myDevice = null;
+				_deviceIsSet = false;
 			}
 			break;
 		default:

@@ -17,7 +17,7 @@ public class SplashScreenTransitions : MonoBehaviour
 		{
 			AudioListener.volume = 0;
 			hash = new Hashtable();
-			hash.Add("from", 1f);
+			hash.Add("from", 0f);
 			hash.Add("to", 1f);
 			hash.Add("time", 1.5f);
 			hash.Add("onupdate", "SetVolume");

@@ -33,7 +33,7 @@ namespace ObtaNo.Devices
             {
                 case "AccelerationEvent":
                     AccelerationState acceleration = parameters[0] as AccelerationState;
-                    AccelerationReceived(this, new AccelerationChangedEventArgs(acceleration));
+                    if (AccelerationReceived != null) AccelerationReceived(this, new AccelerationChangedEventArgs(acceleration));
                     break;
             }
         }

@@ -290,17 +290,19 @@ namespace ObtaNo.Devices
         {
 			// After Clear this object holds no table, and any further call on it fails. Fetch a
 			// new store from GetInstance.
-			foreach (Hashtable deviceTable in devices.Values) {
-				IDictionaryEnumerator devEnumerator = deviceTable.GetEnumerator();
-				while (devEnumerator.MoveNext()) {
-					BMDevice device = (BMDevice)devEnumerator.Value;
-					device.Dispose();
+			lock(devices.SyncRoot) {
+				foreach (Hashtable deviceTable in devices.Values) {
+					IDictionaryEnumerator devEnumerator = deviceTable.GetEnumerator();
+					while (devEnumerator.MoveNext()) {
+						BMDevice device = (BMDevice)devEnumerator.Value;
+						device.Dispose();
+					}
+					deviceTable.Clear();
 				}
-				deviceTable.Clear();
+				devices.Clear();
+				devices = null;
+				instance = null;
 			}
-			devices.Clear();
-            devices = null;
-            instance = null;
         }
 
         /**
@@ -312,8 +314,10 @@ namespace ObtaNo.Devices
             int count = 0;
 
 			// The total is the sum of the per-type tables.
-			foreach (Hashtable deviceTable in devices.Values) {
-				count += deviceTable.Count;
+			lock(devices.SyncRoot) {
+				foreach (Hashtable deviceTable in devices.Values) {
+					count += deviceTable.Count;
+				}
 			}
 			
             return count;

@@ -110,7 +110,7 @@ namespace ObtaNo.Devices
 
         public TouchState clone(int newPhase)
         {
-            return new TouchState() { position = this.position, touchID = this.touchID, phase = (TouchPhase)newPhase };
+            return new TouchState() { screenWidth = this.screenWidth, screenHeight = this.screenHeight, position = new Point(this.position.x, this.position.y), touchID = this.touchID, phase = (TouchPhase)newPhase };
         }
     }
 }

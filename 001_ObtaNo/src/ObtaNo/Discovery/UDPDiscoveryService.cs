@@ -64,7 +64,7 @@ namespace ObtaNo.Discovery
 				packet.DeviceId = localDevice.GetDeviceId();
 				packet.DeviceName = localDevice.GetDeviceName();
 				
-				packet.Message = new PingMessage(SettingsManager.UID, new BMAddress(IPAddress.Parse("0.0.0.0"), 9051, 9050));
+				packet.Message = new PingMessage(SettingsManager.UID, new BMAddress(IPAddress.Parse("0.0.0.0"), 9050, 9051));
 				
 
 
@@ -144,7 +144,7 @@ namespace ObtaNo.Discovery
             broadcastSocket.BindSocket(new BMAddress(IPAddress.Any, unreliableSocket, reliableSocket));
             broadcastSocket.BeginWaitingForData();
 
-            if (SettingsManager.isValviRoControlled)
+            if (SettingsManager.isValviRoControlled && pingListTimer == null)
                 StartPingTimer();
 
 			base.StartDiscovery();

@@ -45,10 +45,20 @@ namespace ObtaNo.Discovery
             RequestState reqstate = (RequestState)ar.AsyncState;
             WebRequest webRequest = reqstate.Request;
 
-            WebResponse resp = webRequest.EndGetResponse(ar);
-            Stream s = resp.GetResponseStream();
-            reqstate.ResponseStream = s;
-            IAsyncResult iarRead = s.BeginRead(reqstate.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), reqstate);
+            try
+            {
+                WebResponse resp = webRequest.EndGetResponse(ar);
+                Stream s = resp.GetResponseStream();
+                reqstate.ResponseStream = s;
+                IAsyncResult iarRead = s.BeginRead(reqstate.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), reqstate);
+            }
+            catch (WebException e)
+            {
+                // An unreachable registry or an HTTP error completes the discovery with no list.
+                log.Error(e.Message);
+                if (DiscoveryComplete != null)
+                    DiscoveryComplete(null);
+            }
 
         }
 
@@ -68,7 +78,7 @@ namespace ObtaNo.Discovery
                 int len = reqState.StreamDecode.GetChars(reqState.BufferRead, 0, read, charBuffer, 0);   
                             
 				String str = new String(charBuffer, 0, len);
-                reqState.RequestData.Append(Encoding.ASCII.GetString(reqState.BufferRead, 0, read));
+                reqState.RequestData.Append(str);
                 log.Debug(reqState.RequestData.ToString());
 				IAsyncResult asynchronousResult = responseStream.BeginRead(reqState.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), reqState);
                 
@@ -77,13 +87,25 @@ namespace ObtaNo.Discovery
             {
                 
 
-                if (reqState.RequestData.Length > 0)
+                try
                 {
-                    ParseWebResponse(reqState.RequestData.ToString());
+                    if (reqState.RequestData.Length > 0)
+                    {
+                        ParseWebResponse(reqState.RequestData.ToString());
+                    }
                 }
-
-                // Close down the response stream
-                responseStream.Close();
+                catch (Exception e)
+                {
+                    // A reply that does not parse completes the discovery with no list, as a failed request does.
+                    log.Error(e.Message);
+                    if (DiscoveryComplete != null)
+                        DiscoveryComplete(null);
+                }
+                finally
+                {
+                    // Close down the response stream
+                    responseStream.Close();
+                }
 				
             }
         }

@@ -89,7 +89,7 @@ namespace ObtaNo.IO
 								TimeSpan diffConnect = new System.TimeSpan(tempConnect);
 								
 								// We want some wnd time here...
-								if (diffConnect.Ticks/TimeSpan.TicksPerMillisecond < 2) {
+								if (diffConnect.Ticks/TimeSpan.TicksPerMillisecond < 2000) {
 									continue;	
 								}
 							}

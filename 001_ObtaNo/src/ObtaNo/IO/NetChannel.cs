@@ -151,6 +151,7 @@ namespace ObtaNo.IO
 		
 		public void Dispose () {
             netInterface = null;
+            if (setMessenger) ums.InternalMessage -= HandleInternalMessage;
 		}
 		
 		public INetConnection Connection
