@@ -13,7 +13,7 @@ public class BMControlLayout
 	
 	private List<BMDisplayObject> displayObjects;
 	
-	private System.Collections.Generic.Dictionary<UnityEngine.Object, int> resourceIds;
+	private Dictionary<UnityEngine.Object, int> resourceIds;
 	
 	private int nextResourceId = 0;
 	
@@ -24,7 +24,7 @@ public class BMControlLayout
 	internal BMControlLayout (List<BMDisplayObject> _displayObjects, BMVector2Int size)
 	{
 		displayObjects = _displayObjects;
-		resourceIds = new System.Collections.Generic.Dictionary<UnityEngine.Object, int> (10);
+		resourceIds = new Dictionary<UnityEngine.Object, int> (10);
 		width = size.x;
 		height = size.y;
 	}
@@ -55,9 +55,9 @@ public class BMControlLayout
 	}
 	
 	public BMDisplayObject GetDisplayObject (string name){
-		foreach (BMDisplayObject dO in displayObjects){
-			if(dO.name == name)
-				return dO;
+		foreach (BMDisplayObject displayObject in displayObjects){
+			if(displayObject.name == name)
+				return displayObject;
 		}
 		return null;
 	}

@@ -35,8 +35,8 @@ public class BMDevicesAvailable : MonoBehaviour {
 	public bool showing = false;	
 	private float alpha = 0.0f;
     private float bgAlpha = 0.0f;
-	private int sw = 810;
-	private int sh = 540;
+	private int panelWidth = 810;
+	private int panelHeight = 540;
 	
 	
 	public Texture2D disconnectedIcon;
@@ -86,7 +86,7 @@ public class BMDevicesAvailable : MonoBehaviour {
 	// BEGIN GUI RENDERING
 
 	private void drawFatalError(float gw, float gh){
-		GUI.BeginGroup(new Rect(sw*0.5f-gw*0.5f, sh*0.5f-gh*0.5f, gw,gh));
+		GUI.BeginGroup(new Rect(panelWidth*0.5f-gw*0.5f, panelHeight*0.5f-gh*0.5f, gw,gh));
 		GUI.Box(new Rect(0,0,gw,gh),fatalErrorMsg);
 		GUI.EndGroup();
 	}
@@ -95,13 +95,13 @@ public class BMDevicesAvailable : MonoBehaviour {
 	private void drawDeviceSelection(){
 		
 		// draw main background:
-		GUI.BeginGroup(new Rect(Screen.width*0.5f-405f, Screen.height*0.5f-230f, 810, 540));
+		GUI.BeginGroup(new Rect(Screen.width*0.5f-405f, Screen.height*0.5f-230f, panelWidth, panelHeight));
 
 		float bgw = 500f;
 		float bgh = 550f;
 		// Centres the 500x550 background in the 810x540 group: x = 405-250 = 155, y = 270-275 =
 		// -5.
-		GUI.BeginGroup(new Rect(sw*0.5f-bgw*0.5f, sh*0.5f-bgh*0.5f, bgw, bgh));
+		GUI.BeginGroup(new Rect(panelWidth*0.5f-bgw*0.5f, panelHeight*0.5f-bgh*0.5f, bgw, bgh));
 		GUI.DrawTexture(new Rect(0,0,bgw,bgh),bgTexture);
 		
 		var devices = DeviceStore.GetInstance().ToArray();
@@ -222,8 +222,8 @@ public class BMDevicesAvailable : MonoBehaviour {
 		StopAllCoroutines();
 		// The "onupdate" strings must match the OnUpdateBG and OnUpdateAlpha method names, or the
 		// tween will no longer change the field.
-		BMiTween.ValueTo(this.gameObject, BMiTween.Hash(new object[] { "from", this.bgAlpha, "to", 0, "onupdate", "OnUpdateBG", "name", "bgAlpha", "time", 0.25f, "ignoretimescale", true, "easetype", BMiTween.EaseType.easeOutSine }));
-		BMiTween.ValueTo(this.gameObject, BMiTween.Hash(new object[] { "from", this.alpha, "to", 0, "onupdate", "OnUpdateAlpha", "name", "alpha", "easetype", BMiTween.EaseType.easeOutSine, "time", 0.25f, "ignoretimescale", true }));
+		BMiTween.ValueTo(this.gameObject, BMiTween.Hash("from", this.bgAlpha, "to", 0, "onupdate", "OnUpdateBG", "name", "bgAlpha", "time", 0.25f, "ignoretimescale", true, "easetype", BMiTween.EaseType.easeOutSine));
+		BMiTween.ValueTo(this.gameObject, BMiTween.Hash("from", this.alpha, "to", 0, "onupdate", "OnUpdateAlpha", "name", "alpha", "easetype", BMiTween.EaseType.easeOutSine, "time", 0.25f, "ignoretimescale", true));
 		
 		this.showing = false;
 		// Clears the selection so no label is still open when the panel is shown again.
@@ -252,12 +252,12 @@ public class BMDevicesAvailable : MonoBehaviour {
 		while(Time.realtimeSinceStartup < ct+delay){
 			yield return new WaitForEndOfFrame();
 		}
-		BMiTween.ValueTo(this.gameObject, BMiTween.Hash(new object[]{"from", this.alpha, "to", target, "onupdate", "OnUpdateAlpha", "name", "alpha", "time", 0.5f, "ignoretimescale", true, "oncomplete", "OnCompleteAlpha", "easetype", BMiTween.EaseType.easeOutSine}));
+		BMiTween.ValueTo(this.gameObject, BMiTween.Hash("from", this.alpha, "to", target, "onupdate", "OnUpdateAlpha", "name", "alpha", "time", 0.5f, "ignoretimescale", true, "oncomplete", "OnCompleteAlpha", "easetype", BMiTween.EaseType.easeOutSine));
 		yield return null;
 	}
 	
 	protected void showView(){
-		BMiTween.ValueTo(this.gameObject, BMiTween.Hash(new object[]{"from", this.bgAlpha, "to", 1, "onupdate", "OnUpdateBG", "name", "bgAlpha", "time", 0.5f, "ignoretimescale", true, "easetype", BMiTween.EaseType.easeOutSine}));
+		BMiTween.ValueTo(this.gameObject, BMiTween.Hash("from", this.bgAlpha, "to", 1, "onupdate", "OnUpdateBG", "name", "bgAlpha", "time", 0.5f, "ignoretimescale", true, "easetype", BMiTween.EaseType.easeOutSine));
 		// The content starts fading in 0.35 s after the background, so the backdrop leads.
 		StartCoroutine(delayAlpha(0.35f,1));
 		if( this.SFCStatusChange != null )

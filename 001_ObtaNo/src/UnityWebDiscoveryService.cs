@@ -35,7 +35,7 @@ public class UnityWebDiscoveryService : UnityAbstractDiscoveryService, IDiscover
 	/**
 	 * Creates a new discovery service with default HostURL
 	 */
-	public UnityWebDiscoveryService () : base () {
+	public UnityWebDiscoveryService () {
 		// Since we're using the web to discover, we should probably
 		// disable the regular polling for devices tha try to connect.
 		PingAliveTimer = 1000000000;
@@ -149,7 +149,7 @@ public class UnityWebDiscoveryService : UnityAbstractDiscoveryService, IDiscover
 	
 	#region Events
 	
-	private void op_DiscoveryComplete( List<BMDevice> devices) {
+	private void OnDiscoveryComplete( List<BMDevice> devices) {
 		if (DiscoveryComplete != null && devices != null)
 			DiscoveryComplete(devices);
 	}

@@ -25,9 +25,8 @@ namespace ObtaNo.Devices
 		public static IDeviceStore GetInstance() {
 			// The store is created on first use. Clear() nulls the instance, so the next call
 			// builds a fresh store.
-			IDeviceStore inst = instance == null ? new DeviceStore() : instance;
-			instance = inst;
-			return inst;
+			if (instance == null) instance = new DeviceStore();
+			return instance;
 		}
 		
 		private static ILogger log = LoggerFactory.GetLogger("DeviceStore");
@@ -214,17 +213,17 @@ namespace ObtaNo.Devices
 		
         /**
          * Get all the devices of the certain type
-         * @param device
+         * @param type
          * @return
          */
-        public BMDevice[] GetDevicesOfType(DeviceType device)
+        public BMDevice[] GetDevicesOfType(DeviceType type)
         {
 			lock (devices.SyncRoot) {
-				if (devices.ContainsKey(device)) {
+				if (devices.ContainsKey(type)) {
 					// The count is read under the same lock as the enumeration, so the array size
 					// matches the items filled.
-					BMDevice[] devArr = new BMDevice[((Hashtable)devices[device]).Count];
-					Hashtable deviceTable = (Hashtable)devices[device];
+					BMDevice[] devArr = new BMDevice[((Hashtable)devices[type]).Count];
+					Hashtable deviceTable = (Hashtable)devices[type];
 					IDictionaryEnumerator devEnumerator = deviceTable.GetEnumerator();
 					int i = 0;
 					while (devEnumerator.MoveNext()) {

@@ -20,8 +20,8 @@ namespace ObtaNo.Devices
 		public override void ReadPacket (Packet packet)
 		{
 			if (TouchReceived != null && packet.Message != null) {
-				TouchSet tss = (TouchSet)packet.Message;
-	            TouchReceived(this, new TouchChangedEventArgs(tss));
+				TouchSet touchSet = (TouchSet)packet.Message;
+	            TouchReceived(this, new TouchChangedEventArgs(touchSet));
 			} else {
 				log.Warn("Discarding a Packet sans Message");
 			}

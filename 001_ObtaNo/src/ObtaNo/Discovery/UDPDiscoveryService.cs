@@ -18,27 +18,27 @@ namespace ObtaNo.Discovery
 
         private BMBroadcastSocket broadcastSocket;
 
-		protected int unreliableSocket;
-		protected int reliableSocket;
+		protected int unreliablePort;
+		protected int reliablePort;
 		
 		private Timer pingListTimer;
 
         protected BMAddress broadcastAddress;
 
-        public UDPDiscoveryService(int unreliableSocket, int reliableSocket) : this(unreliableSocket, reliableSocket, false) { }
+        public UDPDiscoveryService(int unreliablePort, int reliablePort) : this(unreliablePort, reliablePort, false) { }
 
         protected void Init() {
             BMMessengerService.getInstance().InternalMessage += new BMInternalMessageEvent(HandleInternalMessage);
             BMMessengerService.getInstance().AddMessenger(this);
         }
 
-        public UDPDiscoveryService(int unreliableSocket, int reliableSocket, bool sendPings) {
+        public UDPDiscoveryService(int unreliablePort, int reliablePort, bool sendPings) {
             Init();
 
-            this.unreliableSocket = unreliableSocket;
-            this.reliableSocket = reliableSocket;
+            this.unreliablePort = unreliablePort;
+            this.reliablePort = reliablePort;
 
-            broadcastAddress = new BMAddress(IPAddress.Broadcast, unreliableSocket, reliableSocket);
+            broadcastAddress = new BMAddress(IPAddress.Broadcast, unreliablePort, reliablePort);
 
 
             if (sendPings)
@@ -64,7 +64,7 @@ namespace ObtaNo.Discovery
 				packet.DeviceId = localDevice.GetDeviceId();
 				packet.DeviceName = localDevice.GetDeviceName();
 				
-				packet.Message = new PingMessage(SettingsManager.UID, new BMAddress(IPAddress.Parse("0.0.0.0"), 9050, 9051));
+				packet.Message = new PingMessage(SettingsManager.UID, new BMAddress(IPAddress.Parse("0.0.0.0"), unreliablePort, reliablePort));
 				
 
 
@@ -76,7 +76,7 @@ namespace ObtaNo.Discovery
         public void ProcessPacket(Packet packet)
         {
 
-            BMDevice existingDevice = ObtaNo.Devices.DeviceStore.GetInstance().GetDevice(packet.DeviceType, packet.DeviceId);
+            BMDevice existingDevice = DeviceStore.GetInstance().GetDevice(packet.DeviceType, packet.DeviceId);
 
             if (existingDevice != null && existingDevice.GetConnectionState() == ConnectionState.DISCONNECTED) return;
 
@@ -94,15 +94,15 @@ namespace ObtaNo.Discovery
         protected void PingReceived(Packet packet)
         {
 
-            String UID = ((PingMessage)packet.Message).UID;
+            String uid = ((PingMessage)packet.Message).UID;
 
-            if (UID != SettingsManager.UID && (!SettingsManager.isValviRoControlled || UID != SettingsManager.SFCUID))
+            if (uid != SettingsManager.UID && (!SettingsManager.isValviRoControlled || uid != SettingsManager.SFCUID))
             {
             }
             else
             {
 
-                IDeviceStore store = ObtaNo.Devices.DeviceStore.GetInstance();
+                IDeviceStore store = DeviceStore.GetInstance();
 
                 string deviceID = packet.DeviceId;
 
@@ -141,7 +141,7 @@ namespace ObtaNo.Discovery
             broadcastSocket = new BMBroadcastSocket();
             broadcastSocket.AddListener(this);
 
-            broadcastSocket.BindSocket(new BMAddress(IPAddress.Any, unreliableSocket, reliableSocket));
+            broadcastSocket.BindSocket(new BMAddress(IPAddress.Any, unreliablePort, reliablePort));
             broadcastSocket.BeginWaitingForData();
 
             if (SettingsManager.isValviRoControlled && pingListTimer == null)

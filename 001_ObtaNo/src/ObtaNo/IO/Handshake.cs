@@ -1,6 +1,5 @@
 using System;
 
-using ObtaNo.IO;
 using ObtaNo.Util.Logging;
 
 namespace ObtaNo.IO
@@ -17,15 +16,15 @@ namespace ObtaNo.IO
             requiredVersion = reqVersion;
         }
 
-        internal Version parseInt(int i)
+        internal Version ParseVersion(int i)
         {
             return new Version((i >> 24) & 0xff, (i >> 16) & 0xff, i & 0xffff);
         }
 
         internal void ParseHandshake(BMStream input)
         {
-            remoteVersion = parseInt(input.ReadInt());
-            remoteRequired = parseInt(input.ReadInt());
+            remoteVersion = ParseVersion(input.ReadInt());
+            remoteRequired = ParseVersion(input.ReadInt());
 
             log.Debug("got the versions: {0}, {1}", remoteVersion, remoteRequired);
         }

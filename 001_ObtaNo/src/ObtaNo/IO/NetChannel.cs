@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 
-using ObtaNo.IO;
 using ObtaNo.Util.Logging;
 using ObtaNo.Util;
 
@@ -12,7 +11,7 @@ namespace ObtaNo.IO
 	public abstract class NetChannel : IDisposable, BMInternalMessenger {
 
         private static ILogger log = LoggerFactory.GetLogger("BMNetChannel");
-        public static BMMessengerService ums;
+        public static BMMessengerService messengerService;
 
         protected NetInterface netInterface;
 
@@ -72,8 +71,8 @@ namespace ObtaNo.IO
                     {
                         if (!setMessenger)
                         {
-                           ums.InternalMessage += HandleInternalMessage;
-                           ums.AddMessenger(this);
+                           messengerService.InternalMessage += HandleInternalMessage;
+                           messengerService.AddMessenger(this);
                            setMessenger = true;
                         }
                         BMInternalMessage(this, "NetChannelPacket", packet);
@@ -151,7 +150,7 @@ namespace ObtaNo.IO
 		
 		public void Dispose () {
             netInterface = null;
-            if (setMessenger) ums.InternalMessage -= HandleInternalMessage;
+            if (setMessenger) messengerService.InternalMessage -= HandleInternalMessage;
 		}
 		
 		public INetConnection Connection
@@ -201,8 +200,7 @@ namespace ObtaNo.IO
             switch (messageId)
             {
                 case "NetChannelPacket":
-                    Packet tempPacket = parameters[0] as Packet;
-                    ReadPacket(tempPacket);
+                    ReadPacket(parameters[0] as Packet);
                     break;
             }
         }

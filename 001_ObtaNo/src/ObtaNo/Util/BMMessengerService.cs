@@ -39,7 +39,7 @@ namespace ObtaNo.Util
 	
 		protected BMMessengerService() {
 			// Creating the instance registers it with NetChannel.
-			NetChannel.ums = this;
+			NetChannel.messengerService = this;
 			MessageList = new List<MessageStruct>();			
 			running = true;
 		}
