@@ -37,11 +37,6 @@ public class BMControlScheme : MonoBehaviour
 
 	public bool accelerometerEnabled = true;
 
-	public BMControlScheme()
-	{
-
-	}
-
 	public static BMControlScheme Instance
 	{
 		get { return instance; }
@@ -186,7 +181,7 @@ public class BMControlScheme : MonoBehaviour
 		for (int j = 0; j < resolutions.Count; j++)
 		{
 			// Matches by name only. An existing default anywhere in the list stays where it is.
-			if (resolutions[j].name == BMControlScheme.defaultResolutionName)
+			if (resolutions[j].name == defaultResolutionName)
 			{
 				defaultResolutionFound = true;
 				break;
@@ -196,7 +191,7 @@ public class BMControlScheme : MonoBehaviour
 		// This means that we need to create a default resolution and put it first.
 		if (!defaultResolutionFound)
 		{
-			BMResolution defaultResolution = new BMResolution(BMControlScheme.defaultResolutionName, new BMVector2Int(480, 320));
+			BMResolution defaultResolution = new BMResolution(defaultResolutionName, new BMVector2Int(480, 320));
 			BMDisplayObject deviceBackground = new BMDisplayObject();
 			
 			deviceBackground.assets.Add(new BMAsset("up", defaultButtonUpTexture));

@@ -18,10 +18,6 @@ public class UnityAbstractDiscoveryService : MonoBehaviour
 
 	public event DeviceKilledEvent DeviceKilled;
 
-	public UnityAbstractDiscoveryService()
-	{
-	}
-
 	protected int PingAliveTimer
 	{
 		get { return pingAliveTimer; }

@@ -28,7 +28,7 @@ namespace ObtaNo
 	
 	            Packet packet = new Packet();
 	            packet.PacketType = PacketType.DATA;
-				packet.Channel = 5;
+				packet.Channel = Channel;
 	            packet.Message = new BMByteChunk(setId, iIndex, iTransSize, bytes.Length, aTransBuf);
 	            this.SendPacket(packet, toDevice);
 		  }

@@ -1,7 +1,6 @@
 using ObtaNo.IO;
 using UnityEngine;
 using ObtaNo.Util.Logging;
-using ObtaNo.Devices;
 
 namespace ObtaNo.Devices
 {

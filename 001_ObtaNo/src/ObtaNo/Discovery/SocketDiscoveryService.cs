@@ -32,7 +32,7 @@ namespace ObtaNo.Discovery {
 		protected ServerDevice serverDevice;
 		
 		/**
-		 * Construct an discovert service with the specified device.
+		 * Construct a discovery service with the specified device.
 		 * This device is the current host device.
 		 */
 		public SocketDiscoveryService(BMDevice device) {
@@ -78,7 +78,7 @@ namespace ObtaNo.Discovery {
 		public void SetHostVisible(bool visible) {
 			BMInvoke inv = new BMInvoke(0, "registry.setVisible", new object[]{visible, true});
 			Packet p = new Packet();
-			p.Channel = (byte)PacketChannel.REGISTRY;
+			p.Channel = (int)PacketChannel.REGISTRY;
 			p.DeviceId = localDevice.GetDeviceId();
 			p.DeviceName = localDevice.GetDeviceName();
 			p.DeviceType = localDevice.GetDeviceType();
@@ -165,7 +165,7 @@ namespace ObtaNo.Discovery {
 				inv.ReturnMethod = "onRegisterSuccess";
 				
 				Packet p = new Packet();
-				p.Channel = ((byte)PacketChannel.REGISTRY);
+				p.Channel = (int)PacketChannel.REGISTRY;
 				p.DeviceId = localDevice.GetDeviceId();
 				p.DeviceName = localDevice.GetDeviceName();
 				p.DeviceType = localDevice.GetDeviceType();
@@ -176,7 +176,7 @@ namespace ObtaNo.Discovery {
 					p.ToStream();
 				}
 				catch(Exception e) {
-					logger.Debug( (e.Message + " " + e.StackTrace) );
+					logger.Debug(e.Message + " " + e.StackTrace);
 				}
 				
 				// Might actually be a little slow on < 4.0, we should keep
@@ -196,7 +196,7 @@ namespace ObtaNo.Discovery {
 				inv.ReturnMethod = "onRemoveSuccess";
 				
 				Packet p = new Packet();
-				p.Channel = ((byte)PacketChannel.REGISTRY);
+				p.Channel = (int)PacketChannel.REGISTRY;
 				p.DeviceId = localDevice.GetDeviceId();
 				p.DeviceName = localDevice.GetDeviceName();
 				p.DeviceType = localDevice.GetDeviceType();
@@ -223,7 +223,7 @@ namespace ObtaNo.Discovery {
 				inv.ReturnMethod = "onUpdateSuccess";
 				
 				Packet p = new Packet();
-				p.Channel = ((byte)PacketChannel.REGISTRY);
+				p.Channel = (int)PacketChannel.REGISTRY;
 				p.DeviceId = localDevice.GetDeviceId();
 				p.DeviceName = localDevice.GetDeviceName();
 				p.DeviceType = localDevice.GetDeviceType();
@@ -233,7 +233,7 @@ namespace ObtaNo.Discovery {
 					p.ToStream();
 				}
 				catch(Exception e) {
-					logger.Error( (e.Message + " " + e.StackTrace) );
+					logger.Error(e.Message + " " + e.StackTrace);
 				}
 				
 				// Might actually be a little slow on < 4.0, we should keep

@@ -7,7 +7,6 @@ using System.Xml.XPath;
 using System.Text;
 using UnityEngine;
 using ObtaNo.IO;
-using ObtaNo.Discovery;
 using ObtaNo.Devices;
 using ObtaNo.Util.Logging;
 using LitJson; 
@@ -34,8 +33,7 @@ namespace ObtaNo.Discovery
 			WebRequest httpWebRequest = WebRequest.Create(url);			
 			RequestState reqstate = new RequestState();
 			reqstate.Request = httpWebRequest;
-			IAsyncResult result =
-				   (IAsyncResult) httpWebRequest.BeginGetResponse(new AsyncCallback(RespCallback), reqstate);
+			httpWebRequest.BeginGetResponse(new AsyncCallback(RespCallback), reqstate);
 			
 		}
 
@@ -50,7 +48,7 @@ namespace ObtaNo.Discovery
                 WebResponse resp = webRequest.EndGetResponse(ar);
                 Stream s = resp.GetResponseStream();
                 reqstate.ResponseStream = s;
-                IAsyncResult iarRead = s.BeginRead(reqstate.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), reqstate);
+                s.BeginRead(reqstate.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), reqstate);
             }
             catch (WebException e)
             {
@@ -80,7 +78,7 @@ namespace ObtaNo.Discovery
 				String str = new String(charBuffer, 0, len);
                 reqState.RequestData.Append(str);
                 log.Debug(reqState.RequestData.ToString());
-				IAsyncResult asynchronousResult = responseStream.BeginRead(reqState.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), reqState);
+				responseStream.BeginRead(reqState.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), reqState);
                 
             }
             else

@@ -70,9 +70,7 @@ namespace ObtaNo.IO
 				foreach (BMDevice device in this.deviceStore.ToList()) {
 					
 					if (device.GetActive()) {
-						long temp = now - device.GetAlive().Ticks;
-						
-						TimeSpan diff = new System.TimeSpan(temp);
+						TimeSpan diff = new TimeSpan(now - device.GetAlive().Ticks);
 						
 						// Connected devices are measured against the keepalive limit and all
 						// others against the alive limit.
@@ -84,11 +82,9 @@ namespace ObtaNo.IO
 						
 							if (device.GetConnectionState() == ConnectionState.CONNECTED) {
 								
-								long tempConnect = now - device.GetConnectionTime().Ticks;
-						
-								TimeSpan diffConnect = new System.TimeSpan(tempConnect);
+								TimeSpan diffConnect = new TimeSpan(now - device.GetConnectionTime().Ticks);
 								
-								// We want some wnd time here...
+								// We want some wait time here...
 								if (diffConnect.Ticks/TimeSpan.TicksPerMillisecond < 2000) {
 									continue;	
 								}

@@ -1,5 +1,3 @@
-using ObtaNo.IO;
-
 namespace ObtaNo.IO
 {
 	public class AckPacket : BMExternalisable {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ObtaNo.IO;
 
 namespace ObtaNo.IO
 {

@@ -1,5 +1,4 @@
 using System;
-using ObtaNo.IO;
 
 namespace ObtaNo.IO
 {

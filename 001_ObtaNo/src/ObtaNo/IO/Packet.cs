@@ -8,7 +8,7 @@ namespace ObtaNo.IO
 	/// </summary>
 	public class Packet : BMExternalisable
 	{
-		private static ObtaNo.Util.Logging.ILogger log = ObtaNo.Util.Logging.LoggerFactory.GetLogger ("Packet");
+		private static ILogger log = LoggerFactory.GetLogger ("Packet");
 
 		// Meta
 		private DateTime received; // when the packet arrived at the receiver

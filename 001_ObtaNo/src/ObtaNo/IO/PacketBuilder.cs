@@ -8,12 +8,11 @@ namespace ObtaNo.IO
 		/// </summary>
 		public static Packet BuildAckPacket(string deviceId, int channel)
 		{
-			Packet packet = new Packet{
+			return new Packet{
 				PacketType = PacketType.ACK,
 				DeviceId = deviceId,
 				Channel = channel,
 			};
-			return packet;
 		}
 	}
 }

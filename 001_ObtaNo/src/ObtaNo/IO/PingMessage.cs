@@ -1,7 +1,5 @@
 using System;
 
-using ObtaNo.IO;
-
 namespace ObtaNo.IO
 {
 	public class PingMessage : BMExternalisable {
