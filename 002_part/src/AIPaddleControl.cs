@@ -35,11 +35,11 @@ public class AIPaddleControl : BasePaddleControl
 		// Requires myCam to be assigned before Start.
 		_camPos = myCam.transform.position;
 		
-		GameObject o = GameObject.Find("Ball");
-		_ballControl = o.GetComponent<BallControl>();
+		GameObject ball = GameObject.Find("Ball");
+		_ballControl = ball.GetComponent<BallControl>();
 		// Works in both the game and menu scenes by accepting either ball script on the object
 		// named Ball.
-		if(_ballControl == null) _ballControl = o.GetComponent<BallControlMenu>();
+		if(_ballControl == null) _ballControl = ball.GetComponent<BallControlMenu>();
 		
 		// Runs at a fixed 0.016 s step instead of per frame, so the ease fraction gives the same
 		// tracking speed at any frame rate.

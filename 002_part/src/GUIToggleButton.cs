@@ -46,26 +46,26 @@ public class GUIToggleButton : GUIButton
 		switch(prefToCheck)
 		{
 		    case "Difficulty":
-				string _diff = PrefManager.Difficulty;
+				string difficulty = PrefManager.Difficulty;
 
-				if(_diff == Constants.DIFF_EASY)
+				if(difficulty == Constants.DIFF_EASY)
 					_index = 0;
-				else if(_diff == Constants.DIFF_MEDIUM)
+				else if(difficulty == Constants.DIFF_MEDIUM)
 		        	_index = 1;
-		        else if(_diff == Constants.DIFF_HARD)
+		        else if(difficulty == Constants.DIFF_HARD)
 		        	_index = 2;
-				else if(_diff == Constants.DIFF_INSANE)
+				else if(difficulty == Constants.DIFF_INSANE)
 		        	_index = 3;
 		            break;
    		    case "MatchLength":
-				int _length = PrefManager.MatchLength;
-		        if(_length == 5)
+				int length = PrefManager.MatchLength;
+		        if(length == 5)
 		        	_index = 0;
-		        else if(_length == 10)
+		        else if(length == 10)
 		        	_index = 1;
-		        else if(_length == 15)
+		        else if(length == 15)
 		        	_index = 2;
-		        else if(_length == 20)
+		        else if(length == 20)
 		        	_index = 3;
 		            break;
 		    case "Modifiers":

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class MainMenu : Menu
 {
-private const string SINGLE_PLAYER = "singlePlayer";
+	private const string SINGLE_PLAYER = "singlePlayer";
 	private const string SPLIT_SCREEN = "splitScreen";
 	private const string PRACTICE_MODE = "practiceMode";
 	private const string STATS = "stats";
@@ -72,10 +72,6 @@ private const string SINGLE_PLAYER = "singlePlayer";
 	private UIButton _soundOff;
 	private UIButton _back;
 
-	public MainMenu()
-	{
-	}
-
 	private void Awake()
 	{
 		if (GetComponent<AudioSource>() == null)
@@ -140,7 +136,6 @@ private const string SINGLE_PLAYER = "singlePlayer";
 
 			yield return null;
 		}
-		yield break;
 	}
 
 	protected override void GoBack()
@@ -739,19 +734,19 @@ private const string SINGLE_PLAYER = "singlePlayer";
 			};
 		
 			int xPos = 53 + (int)_stats.width;
-			UISprite wInLbl = UI.firstToolkit.addSprite("gui_wins.png", 0, 0);
-			wInLbl.pixelsFromBottomLeft(170, xPos);
+			UISprite winsLabel = UI.firstToolkit.addSprite("gui_wins.png", 0, 0);
+			winsLabel.pixelsFromBottomLeft(170, xPos);
 			// The array holds 20 sprites: two labels, two spacers, and the digits of both numbers.
 			// That leaves room for 16 digits in total, so a combined digit count above 16 would
 			// overrun it.
 			_statsItems = new UISprite[20];
-			_statsItems[0] = wInLbl;
-			xPos += (int)wInLbl.width;
+			_statsItems[0] = winsLabel;
+			xPos += (int)winsLabel.width;
 			
-			UISprite wSpace = UI.firstToolkit.addSprite("gui_number_space.png", 0, 0);
-			wSpace.pixelsFromBottomLeft(170, xPos);
-			_statsItems[1] = wSpace;
-			xPos += (int)wSpace.width;
+			UISprite winsSpace = UI.firstToolkit.addSprite("gui_number_space.png", 0, 0);
+			winsSpace.pixelsFromBottomLeft(170, xPos);
+			_statsItems[1] = winsSpace;
+			xPos += (int)winsSpace.width;
 			
 			int statsIndex = 2;
 			foreach (char winChar in winsChars)
@@ -760,34 +755,34 @@ private const string SINGLE_PLAYER = "singlePlayer";
 				// gui_number_4 and then gui_number_2. A minus sign would not parse, so the counts
 				// are assumed non-negative.
 				int winInt = int.Parse(winChar.ToString());
-				UISprite wSprite = UI.firstToolkit.addSprite(numImageStrings[winInt], 0, 0);
-				wSprite.pixelsFromBottomLeft(170, xPos);
-				xPos += (int)wSprite.width;
-				_statsItems[statsIndex] = wSprite;
+				UISprite winDigit = UI.firstToolkit.addSprite(numImageStrings[winInt], 0, 0);
+				winDigit.pixelsFromBottomLeft(170, xPos);
+				xPos += (int)winDigit.width;
+				_statsItems[statsIndex] = winDigit;
 				statsIndex++;
 			}
 			
 			// Adds a 3 px gap between the wins digits and the losses label.
 			xPos += 3;
-			UISprite lInLbl = UI.firstToolkit.addSprite("gui_losses.png", 0, 0);
-			lInLbl.pixelsFromBottomLeft(170, xPos);
-			_statsItems[statsIndex] = lInLbl;
+			UISprite lossesLabel = UI.firstToolkit.addSprite("gui_losses.png", 0, 0);
+			lossesLabel.pixelsFromBottomLeft(170, xPos);
+			_statsItems[statsIndex] = lossesLabel;
 			statsIndex++;
-			xPos += (int)lInLbl.width;
+			xPos += (int)lossesLabel.width;
 			
-			UISprite lSpace = UI.firstToolkit.addSprite("gui_number_space.png", 0, 0);
-			lSpace.pixelsFromBottomLeft(170, xPos);
-			_statsItems[statsIndex] = lSpace;
-			xPos += (int)lSpace.width;
+			UISprite lossesSpace = UI.firstToolkit.addSprite("gui_number_space.png", 0, 0);
+			lossesSpace.pixelsFromBottomLeft(170, xPos);
+			_statsItems[statsIndex] = lossesSpace;
+			xPos += (int)lossesSpace.width;
 			statsIndex++;
 			
 			foreach (char lossChar in lossesChars)
 			{
 				int lossInt = int.Parse(lossChar.ToString());
-				UISprite lSprite = UI.firstToolkit.addSprite(numImageStrings[lossInt], 0, 0);
-				lSprite.pixelsFromBottomLeft(170, xPos);
-				xPos += (int)lSprite.width;
-				_statsItems[statsIndex] = lSprite;
+				UISprite lossDigit = UI.firstToolkit.addSprite(numImageStrings[lossInt], 0, 0);
+				lossDigit.pixelsFromBottomLeft(170, xPos);
+				xPos += (int)lossDigit.width;
+				_statsItems[statsIndex] = lossDigit;
 				statsIndex++;
 			}
 		}
@@ -806,10 +801,10 @@ private const string SINGLE_PLAYER = "singlePlayer";
 		{
 			return;
 		}
-		foreach (UISprite sp in _statsItems)
+		foreach (UISprite sprite in _statsItems)
 		{
-			if (sp != null)
-				sp.destroy();
+			if (sprite != null)
+				sprite.destroy();
 		}
 		_statsItems = null;
 		_statsShowing = false;

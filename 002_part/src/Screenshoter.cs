@@ -10,11 +10,11 @@ public class Screenshoter : MonoBehaviour {
 	void  Start ()
 	{
 		// Set the playback framerate (real time will not relate to game time after this).
-		string myDocs = System.Environment.GetFolderPath (System.Environment.SpecialFolder.Desktop);
+		string desktop = System.Environment.GetFolderPath (System.Environment.SpecialFolder.Desktop);
 		// Fixing the capture rate makes each frame advance game time by 1/frameRate, here 1/30 s,
 		// however long the capture takes.
 		Time.captureFramerate = frameRate;
-		realFolder = myDocs+"/"+folder;
+		realFolder = desktop+"/"+folder;
 		
 		// Create the folder
 		int count = 1;
@@ -22,7 +22,7 @@ public class Screenshoter : MonoBehaviour {
 		// Screenshots2 and so on, and old captures are kept.
 		while (System.IO.Directory.Exists(realFolder))
 		{
-			realFolder = myDocs + "/" + folder+count;
+			realFolder = desktop + "/" + folder+count;
 			count++;
 		}
 		System.IO.Directory.CreateDirectory(realFolder);

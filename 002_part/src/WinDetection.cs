@@ -42,10 +42,10 @@ public class WinDetection : MonoBehaviour
 		// RaycastAll hits are not sorted, so only whether a tag is present counts, not which
 		// object is nearer.
 		_hits = Physics.RaycastAll(_myTransform.position, _ballControl.direction, 3f);
-		foreach(RaycastHit rh in _hits)
+		foreach(RaycastHit hit in _hits)
 		{
-			if(rh.collider.tag == "WallBack1" || rh.collider.tag == "WallBack2") wallHit = true;
-			if(rh.collider.tag == "User1Paddle" || rh.collider.tag == "User2Paddle") paddleHit = true;
+			if(hit.collider.tag == "WallBack1" || hit.collider.tag == "WallBack2") wallHit = true;
+			if(hit.collider.tag == "User1Paddle" || hit.collider.tag == "User2Paddle") paddleHit = true;
 		}
 
 		if(wallHit && !paddleHit)
@@ -61,12 +61,12 @@ public class WinDetection : MonoBehaviour
 
 	private void ShowSlowMo()
 	{
-		BasePaddleControl temp = paddle1.GetComponent<PaddleControl>();
-		temp.enabled = false;
-		temp = paddle2.GetComponent<PaddleControl>();
+		BasePaddleControl paddleControl = paddle1.GetComponent<PaddleControl>();
+		paddleControl.enabled = false;
+		paddleControl = paddle2.GetComponent<PaddleControl>();
 		// The second paddle may carry either a player or an AI control component.
-		if(temp == null) temp = paddle2.GetComponent<AIPaddleControl>();
-		temp.enabled = false;
+		if(paddleControl == null) paddleControl = paddle2.GetComponent<AIPaddleControl>();
+		paddleControl.enabled = false;
 		// Runs at one fifth speed. UpdatePosition is cancelled, so this runs once and the camera
 		// then follows the ball.
 		Time.timeScale = .2f;
