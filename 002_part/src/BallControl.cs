@@ -511,7 +511,7 @@ public class BallControl : MonoBehaviour
 		
 		// translation
 		Hashtable args = new Hashtable();
-		args.Add("position", new Vector3(0,0,0));
+		args.Add("position", Vector3.zero);
 		args.Add("time", time);
 		args.Add("easetype", iTween.EaseType.easeOutBack);
 		// No oncompletetarget is given, so iTween calls CloseHole on this same ball object.
@@ -529,7 +529,7 @@ public class BallControl : MonoBehaviour
 		
 		// shadow
 		args = new Hashtable();
-		args.Add("position", new Vector3(0,0,0));
+		args.Add("position", Vector3.zero);
 		args.Add("time", time);
 		args.Add("easetype", iTween.EaseType.easeOutBack);
 			

@@ -11,4 +11,4 @@ public class GAEmptyLogger : IGALogger
 	{}
 	public void logFailedRequest(string url, string error)
 	{}
-};
+}

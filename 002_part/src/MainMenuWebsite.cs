@@ -131,26 +131,26 @@ public class MainMenuWebsite : Menu
         {
             // The lower bound is 1, not 0, so the marker never lands on the logo or header at
             // index 0.
-            if (UnityEngine.Input.GetButtonDown(Constants.MENU_NAVIGATE_DOWN) && _currentBtn < _currentBtns.Length - 1)
+            if (Input.GetButtonDown(Constants.MENU_NAVIGATE_DOWN) && _currentBtn < _currentBtns.Length - 1)
             {
                 _currentBtn++;
                 SetIndicatorPosition(_currentBtns[_currentBtn].position);
                 PlayButtonAppearSound();
             }
-            else if (UnityEngine.Input.GetButtonDown(Constants.MENU_NAVIGATE_UP) && _currentBtn > 1)
+            else if (Input.GetButtonDown(Constants.MENU_NAVIGATE_UP) && _currentBtn > 1)
             {
                 _currentBtn--;
                 SetIndicatorPosition(_currentBtns[_currentBtn].position);
                 PlayButtonAppearSound();
             }
-            else if (UnityEngine.Input.GetButtonUp(Constants.MENU_SELECT))
+            else if (Input.GetButtonUp(Constants.MENU_SELECT))
             {
                 // Selects whichever button is under the marker. The cast yields null if that entry
                 // is not a UIButton, and HandleButtonClick then reads sender.id.
                 HandleButtonClick(_currentBtns[_currentBtn] as UIButton);
                 PlayButtonSelectSound();
             }
-            else if (UnityEngine.Input.GetButtonUp(Constants.MENU_BACK) && !_back.hidden)
+            else if (Input.GetButtonUp(Constants.MENU_BACK) && !_back.hidden)
             {
                 HandleButtonClick(_back);
                 PlayButtonSelectSound();

@@ -25,4 +25,4 @@ public class SceneTracker : MonoBehaviour
 		if(Google.analytics!=null)
 			Google.analytics.logEvent(page,category,action);
 	}
-};
+}

@@ -36,7 +36,7 @@ public class SplashScreenTransitions : MonoBehaviour
 		hash.Add("oncomplete", "OnFadeOutComplete");
 		hash.Add("oncompletetarget", gameObject);
 		hash.Add("delay", delay);
-		iTween.CameraFadeTo(hash);;
+		iTween.CameraFadeTo(hash);
 
 		hash = new Hashtable();
 		hash.Add("from", 1f);
