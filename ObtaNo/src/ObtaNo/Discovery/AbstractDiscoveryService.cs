@@ -92,8 +92,7 @@ namespace ObtaNo.Discovery
 
                     if (device.GetActive())
                     {
-                        long ticks = now - device.GetAlive().Ticks;
-                        TimeSpan dif = new TimeSpan(ticks);
+                        TimeSpan dif = new TimeSpan(now - device.GetAlive().Ticks);
 
                         int timerCheck = (device.GetConnectionState() == ConnectionState.CONNECTED) ? KeepAliveTimer : PingAliveTimer;
 
@@ -104,9 +103,8 @@ namespace ObtaNo.Discovery
                             // for connected devices
                             if (device.GetConnectionState() == ConnectionState.CONNECTED)
                             {
-                                long conTicks = now - device.GetConnectionTime().Ticks;
-                                TimeSpan conDif = new TimeSpan(conTicks);
-                                logger.Debug("Time since Connectiong: " + ((conDif.Ticks / TimeSpan.TicksPerMillisecond)));
+                                TimeSpan conDif = new TimeSpan(now - device.GetConnectionTime().Ticks);
+                                logger.Debug("Time since Connectiong: " + (conDif.Ticks / TimeSpan.TicksPerMillisecond));
 
 
                                 if ((conDif.Ticks / TimeSpan.TicksPerMillisecond) < 2000)
