@@ -168,8 +168,7 @@ public class CreditsMenu : Menu
         // platforms use Application.OpenURL.
         if(Application.isWebPlayer)
         {
-            string openWindow = "window.open('"+url+"')";
-            Application.ExternalEval(openWindow);
+            Application.ExternalEval("window.open('"+url+"')");
         }
         else
         {

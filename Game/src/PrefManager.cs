@@ -87,12 +87,10 @@ public class PrefManager : MonoBehaviour
 	/// </summary>
 	public static int GetTotalCPUWins()
 	{
-		int total = PlayerPrefs.GetInt(Constants.KEY_CPU_WINS_EASY) +
+		return PlayerPrefs.GetInt(Constants.KEY_CPU_WINS_EASY) +
 					PlayerPrefs.GetInt(Constants.KEY_CPU_WINS_MEDIUM) +  
 					PlayerPrefs.GetInt(Constants.KEY_CPU_WINS_HARD) + 
 					PlayerPrefs.GetInt(Constants.KEY_CPU_WINS_INSANE);
-				
-		return total;
 	}
 	
 	public static int GetCPULosses(string difficulty)
@@ -121,12 +119,10 @@ public class PrefManager : MonoBehaviour
 	
 	public static int GetTotalCPULosses()
 	{
-		int total = PlayerPrefs.GetInt(Constants.KEY_CPU_LOSSES_EASY) +
+		return PlayerPrefs.GetInt(Constants.KEY_CPU_LOSSES_EASY) +
 					PlayerPrefs.GetInt(Constants.KEY_CPU_LOSSES_MEDIUM) +  
 					PlayerPrefs.GetInt(Constants.KEY_CPU_LOSSES_HARD) + 
 					PlayerPrefs.GetInt(Constants.KEY_CPU_LOSSES_INSANE);
-				
-		return total;
 	}
 	
 	/// <summary>
