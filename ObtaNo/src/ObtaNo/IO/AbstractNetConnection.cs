@@ -84,7 +84,7 @@ namespace ObtaNo.IO
 								
 								TimeSpan diffConnect = new TimeSpan(now - device.GetConnectionTime().Ticks);
 								
-								// We want some wait time here...
+								// We want some wnd time here...
 								if (diffConnect.Ticks/TimeSpan.TicksPerMillisecond < 2000) {
 									continue;	
 								}
